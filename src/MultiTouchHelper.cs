@@ -101,12 +101,9 @@ namespace AlriLio.Utils.Supermap
                 }
                 _formScene = formScene;
 
-                // The handler, finger tables and processor are built once and reused, so a later
-                // RegisterTouch keeps the handler bound to the first control it was created for.
-                if (_touchHandler == null)
-                {
-                    _touchHandler = Factory.CreateHandler<TouchHandler>(_formScene);
-                }
+                // The handler belongs to the control being registered; the finger tables and the
+                // processor are built once and reused.
+                _touchHandler = Factory.CreateHandler<TouchHandler>(_formScene);
 
                 if (_fingers == null)
                 {
@@ -130,39 +127,9 @@ namespace AlriLio.Utils.Supermap
 
             try
             {
-                // A finger is recorded only once per Id; a repeated TouchDown for the same Id
-                // still reaches the processor, while the finger count stays the same.
-                _touchHandler.TouchDown += (s, e) =>
-                {
-                    if (!_fingers.ContainsKey(e.Id))
-                    {
-                        _fingers.Add(e.Id, e);
-                        _fingerIds.Add(e.Id);
-                    }
-
-                    _processor.ProcessDown((uint)e.Id, e.Location);
-                };
-
-                _touchHandler.TouchUp += (s, e) =>
-                {
-                    // The processor sees the lift before the finger is removed, so a
-                    // ManipulationDelta raised by this call still counts the lifting finger.
-                    _processor.ProcessUp((uint)e.Id, e.Location);
-                    if (_fingers.ContainsKey(e.Id))
-                    {
-                        _fingers.Remove(e.Id);
-                        _fingerIds.Remove(e.Id);
-                    }
-                };
-
-                _touchHandler.TouchMove += (s, e) =>
-                {
-                    if (_fingers.ContainsKey(e.Id))
-                    {
-                        _fingers[e.Id] = e;
-                    }
-                    _processor.ProcessMove((uint)e.Id, e.Location);
-                };
+                _touchHandler.TouchDown += TouchDown;
+                _touchHandler.TouchUp += TouchUp;
+                _touchHandler.TouchMove += TouchMove;
 
                 _processor.ManipulationDelta += new System.EventHandler<ManipulationDeltaEventArgs>(ManipulationDelta);
             }
@@ -181,22 +148,10 @@ namespace AlriLio.Utils.Supermap
         {
             try
             {
-                // Each lambda here is a new delegate that was never added, so these removals leave
-                // the handlers added in RegisterTouch attached.
-                _touchHandler.TouchDown -= (s, e) =>
-                {
-                    _processor.ProcessDown((uint)e.Id, e.Location);
-                };
-
-                _touchHandler.TouchUp -= (s, e) =>
-                {
-                    _processor.ProcessUp((uint)e.Id, e.Location);
-                };
-
-                _touchHandler.TouchMove -= (s, e) =>
-                {
-                    _processor.ProcessMove((uint)e.Id, e.Location);
-                };
+                // The handlers added in RegisterTouch are detached from the registered control.
+                _touchHandler.TouchDown -= TouchDown;
+                _touchHandler.TouchUp -= TouchUp;
+                _touchHandler.TouchMove -= TouchMove;
 
                 _processor.ManipulationDelta -= new System.EventHandler<ManipulationDeltaEventArgs>(ManipulationDelta);
 
@@ -210,6 +165,40 @@ namespace AlriLio.Utils.Supermap
             {
                 PrintInfo("StackErr: " + ex.StackTrace + "\nErrMessage: " + ex.Message);
             }
+        }
+
+        private void TouchDown(object s, TouchEventArgs e)
+        {
+            // A finger is recorded only once per Id; a repeated TouchDown for the same Id
+            // still reaches the processor, while the finger count stays the same.
+            if (!_fingers.ContainsKey(e.Id))
+            {
+                _fingers.Add(e.Id, e);
+                _fingerIds.Add(e.Id);
+            }
+
+            _processor.ProcessDown((uint)e.Id, e.Location);
+        }
+
+        private void TouchUp(object s, TouchEventArgs e)
+        {
+            // The processor sees the lift before the finger is removed, so a
+            // ManipulationDelta raised by this call still counts the lifting finger.
+            _processor.ProcessUp((uint)e.Id, e.Location);
+            if (_fingers.ContainsKey(e.Id))
+            {
+                _fingers.Remove(e.Id);
+                _fingerIds.Remove(e.Id);
+            }
+        }
+
+        private void TouchMove(object s, TouchEventArgs e)
+        {
+            if (_fingers.ContainsKey(e.Id))
+            {
+                _fingers[e.Id] = e;
+            }
+            _processor.ProcessMove((uint)e.Id, e.Location);
         }
 
         /// <summary>

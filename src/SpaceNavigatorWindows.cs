@@ -101,8 +101,8 @@ namespace AlriLio.Utils.Supermap
 
         #region StartSpaceNavigator方法
         /// <summary>
-        /// Scene overload. It stores the scene and altitude limits and starts the scene timer, but
-        /// Timer_Tick only works through _sceneControl.
+        /// Scene overload. It stores the scene and altitude limits and starts the scene timer;
+        /// Timer_Tick works on this scene when no SceneControl is started.
         /// </summary>
         public void StartSpaceNavigator(Scene scene, double[] altitudes)
         {
@@ -183,9 +183,10 @@ namespace AlriLio.Utils.Supermap
             try
             {
                 if (scenetimer != null) this.scenetimer.Enabled = false;
-                // Clearing the control makes any tick that is already queued fall through its null
-                // check.
+                // Clearing the control and the scene makes any tick that is already queued fall
+                // through its null check.
                 _sceneControl = null;
+                _scene = null;
             }
             catch (System.Exception ex)
             {
@@ -219,11 +220,12 @@ namespace AlriLio.Utils.Supermap
             try
             {
                 bool sign = false;
-                if (this._sceneControl != null
-                    && !this._sceneControl.IsDisposed
-                    && this._sceneControl.Scene != null)
+                // The scene of a started SceneControl, else the Scene started directly.
+                Scene scene = this._sceneControl != null && !this._sceneControl.IsDisposed
+                    ? this._sceneControl.Scene : this._scene;
+                if (scene != null)
                 {
-                    Camera camera = _sceneControl.Scene.Camera;
+                    Camera camera = scene.Camera;
                     if (Translation != null && Rotation != null)
                     {
                         double translationy = Translation.Y;
@@ -281,17 +283,14 @@ namespace AlriLio.Utils.Supermap
                         }
                         if (sign)
                         {
-                            if (_sceneControl != null && !_sceneControl.IsDisposed)
-                            {
-                                // Raised with a null sender and null arguments, before the camera
-                                // is written back.
-                                if (CameraChanged != null) CameraChanged(null, null);
-                                _sceneControl.Scene.IsFirstPersonView = false;
-                                _sceneControl.Scene.Camera = camera;
-                                // Stops any running flight so it does not override the camera just
-                                // set.
-                                _sceneControl.Scene.StopFly();
-                            }
+                            // Raised with a null sender and null arguments, before the camera
+                            // is written back.
+                            if (CameraChanged != null) CameraChanged(null, null);
+                            scene.IsFirstPersonView = false;
+                            scene.Camera = camera;
+                            // Stops any running flight so it does not override the camera just
+                            // set.
+                            scene.StopFly();
                         }
                     }
 

@@ -227,6 +227,8 @@ namespace AlriLio.Utils.Supermap
             set
             {
                 this._map = value;
+                if (_trackingLayerController == null)
+                    _trackingLayerController = new suTrackingLayerController(this._map);
                 _trackingLayerController.SuperMap = this._map;
             }
         }
@@ -238,6 +240,7 @@ namespace AlriLio.Utils.Supermap
             set
             {
                 this._scene = value;
+                _trackingLayer3DController = new suTrackingLayer3DController(value);
             }
         }
         #endregion
@@ -831,9 +834,8 @@ namespace AlriLio.Utils.Supermap
                     // along-line text.
                     _geoText = GeoText.MakeAlongLineText(_textShow, mvarGeoLine);
 
-                    // GeoText parts are indexed from 1 here, as the loop bounds show. Rotation is
-                    // reset so that every character stays upright.
-                    for (int i = 1; i <= _geoText.PartCount; i++)
+                    // Rotation is reset so that every character stays upright.
+                    for (int i = 0; i < _geoText.PartCount; i++)
                     {
                         part = _geoText[i];
                         if (part != null)

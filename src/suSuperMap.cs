@@ -673,15 +673,14 @@ namespace AlriLio.Utils.Supermap {
             Point2D point1 = new Point2D(point.X, point.Y);
             point1 = Geometrist.NearestPointToVertex(point1, line);
 
-            // Z is interpolated along the first segment only, using the input point's X, or Y when
-            // the segment is vertical, not the snapped point. For example, from (0,0,10) to
-            // (10,0,20) with a query at x = 5, Z is 15. A degenerate segment keeps the first
-            // vertex's Z.
+            // Z is interpolated along the first segment only, at the snapped point's X, or Y when
+            // the segment is vertical. For example, from (0,0,10) to (10,0,20) with a snapped
+            // point at x = 5, Z is 15. A degenerate segment keeps the first vertex's Z.
             double lz = line3D[0][0].Z;
             if (line3D[0][1].X != line3D[0][0].X)
-                lz += (line3D[0][1].Z - line3D[0][0].Z) * (point.X - line3D[0][0].X) / (line3D[0][1].X - line3D[0][0].X);
+                lz += (line3D[0][1].Z - line3D[0][0].Z) * (point1.X - line3D[0][0].X) / (line3D[0][1].X - line3D[0][0].X);
             else if (line3D[0][1].Y != line3D[0][0].Y)
-                lz += (line3D[0][1].Z - line3D[0][0].Z) * (point.Y - line3D[0][0].Y) / (line3D[0][1].Y - line3D[0][0].Y);
+                lz += (line3D[0][1].Z - line3D[0][0].Z) * (point1.Y - line3D[0][0].Y) / (line3D[0][1].Y - line3D[0][0].Y);
 
             point = new Point3D(point1.X, point1.Y, lz);
             line.Dispose();
@@ -1187,16 +1186,13 @@ namespace AlriLio.Utils.Supermap {
                 //计算过点且与线段平行的线
                 GeoLine line1 = Geometrist.ComputeParallel(point, resultSegment[0][0], resultSegment[0][1]);
 
-                //构建水平线，计算夹角
-                GeoLine line2 = new GeoLine(new Point2Ds() { point, new Point2D(point.X + 1, point.Y) });
                 //采用向量夹角进行计算
                 Common.Vector3D vector3d1 = new Common.Vector3D(line1[0][1].X - line1[0][0].X, line1[0][1].Y - line1[0][0].Y, 0);
                 vector3d1.Normalize();
                 Common.Vector3D vector3d2 = new Common.Vector3D(1, 0, 0);
                 vector3d2.Normalize();
                 double dDot = vector3d1.Dot(vector3d2);
-                double dLength = line1.Length * line2.Length;
-                angle = Math.Acos(dDot / dLength);
+                angle = Math.Acos(dDot);
                 angle = angle / Math.PI * 180;
 
                 resultSegment.Dispose();

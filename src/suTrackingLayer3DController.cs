@@ -180,6 +180,28 @@ namespace AlriLio.Utils.Supermap
         }
 
         /// <summary>
+        /// 获取事件对象
+        /// </summary>
+        /// <param name="objectName">哪个类型的事件</param>
+        /// <returns>返回事件对象</returns>
+        public Geometry GetObjectEvent(string objectName, string strTag)
+        {
+            try
+            {
+                // An empty or null tag returns null, and so does a tag that is not on the layer.
+                if (!(strTag == null || strTag.Length <= 0))
+                {
+                    return mvarScene.TrackingLayer.Get(mvarScene.TrackingLayer.IndexOf(strTag));
+                }
+                return null;
+            }
+            catch
+            {
+                return null;
+            }
+        }
+
+        /// <summary>
         /// Removes by the runtime type name of o, not by a tag.
         /// </summary>
         public void Remove(object o)
