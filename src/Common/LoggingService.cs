@@ -25,7 +25,14 @@ namespace AlriLio.Utils.Common
 
         private static void Write(string level, string message)
         {
-            Console.Error.WriteLine("[{0}] {1}", level, message);
+            try
+            {
+                Console.Error.WriteLine("[{0}] {1}", level, message);
+            }
+            catch (NotSupportedException)
+            {
+                // The error stream is already closed when a finalizer logs while the program ends.
+            }
         }
     }
 }
