@@ -138,15 +138,15 @@ namespace AlriLio.Utils.Supermap.Tests
             suShowEffact.ShowHighLight(new[] { "1", "2" }, "pts@mem", map);
             Assert.Empty(map.FindSelection(true));
             var compound = (GeoCompound)map.TrackingLayer.Get(0);
-            Assert.Equal(2, ((GeoPoint)compound[1]).X);
+            Assert.Equal(new Rectangle2D(new Point2D(1, 1), new Point2D(2, 2)), compound.Bounds);
             Assert.True(PumpUntil(() => map.TrackingLayer.Count == 2));
 
             var byDataset = new Map();
             suShowEffact.ShowHighLight(new[] { "3" }, dataset, byDataset);
-            Assert.Equal(1, ((GeoCompound)byDataset.TrackingLayer.Get(0)).PartCount);
+            Assert.Equal(new Point2D(3, 3), ((GeoCompound)byDataset.TrackingLayer.Get(0)).Bounds.Center);
             var byRecordset = new Map();
             suShowEffact.ShowHighLight(byRecordset, dataset.Query("SmID > 1", CursorType.Static));
-            Assert.Equal(3, ((GeoPoint)((GeoCompound)byRecordset.TrackingLayer.Get(0))[1]).X);
+            Assert.Equal(3, byRecordset.TrackingLayer.Get(0).Bounds.Right);
             var byGeometry = new Map();
             suShowEffact.ShowHighLight(byGeometry, Line(0, 0, 5, 5));
             Assert.IsType<GeoLine>(byGeometry.TrackingLayer.Get(0));

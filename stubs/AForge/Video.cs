@@ -14,7 +14,7 @@ namespace AForge.Video
         public Bitmap Frame { get; private set; }
     }
 
-    public enum ReasonToFinishPlaying { EndOfStreamReached, StoppedByUser, DeviceLost, VideoSourceError }
+    public enum ReasonToFinishPlaying { EndOfStreamReached, VideoSourceError }
 
     public delegate void NewFrameEventHandler(object sender, NewFrameEventArgs eventArgs);
 

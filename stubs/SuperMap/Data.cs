@@ -23,7 +23,7 @@ namespace SuperMap.Data
 
     public class ErrorInfo
     {
-        public ErrorInfo(string message) { Message = message; }
+        internal ErrorInfo(string message) { Message = message; }
         public string Message { get; private set; }
     }
 
@@ -44,11 +44,10 @@ namespace SuperMap.Data
         }
     }
 
-    public class Workspace : IDisposable
+    public class Workspace
     {
         public Workspace() { Datasources = new Datasources(); }
         public Datasources Datasources { get; private set; }
-        public void Dispose() { }
     }
 
     public class Datasources
@@ -113,7 +112,7 @@ namespace SuperMap.Data
         public DatasetVector Create(DatasetVectorInfo info)
         {
             if (!IsAvailableDatasetName(info.Name)) throw Toolkit.Fail("数据集名称不可用：" + info.Name);
-            var dataset = new DatasetVector(info.Name, info.Type, datasource);
+            var dataset = new DatasetVector(info.Name, datasource);
             items.Add(dataset);
             return dataset;
         }
@@ -123,25 +122,26 @@ namespace SuperMap.Data
     {
         public string Name { get; protected set; }
         public Datasource Datasource { get; protected set; }
-        public PrjCoordSys PrjCoordSys { get; set; }
+        public PrjCoordSys PrjCoordSys { get; protected set; }
     }
 
     public enum FieldType { Int32, Double, Text, DateTime }
 
     public class FieldInfo
     {
-        public FieldInfo(string name, FieldType type) { Name = name; Type = type; }
+        private readonly FieldType type;
+
+        public FieldInfo(string name, FieldType type) { Name = name; this.type = type; }
 
         public string Name { get; private set; }
-        public FieldType Type { get; private set; }
         public bool IsSystemField { get { return Name.StartsWith("Sm", StringComparison.OrdinalIgnoreCase); } }
-        public FieldInfo Clone() { return new FieldInfo(Name, Type); }
+        public FieldInfo Clone() { return new FieldInfo(Name, type); }
 
         internal Type ClrType
         {
             get
             {
-                switch (Type)
+                switch (type)
                 {
                     case FieldType.Int32: return typeof(int);
                     case FieldType.Double: return typeof(double);
@@ -179,10 +179,9 @@ namespace SuperMap.Data
         internal readonly DataTable Table = new DataTable();
         private int nextId = 1;
 
-        internal DatasetVector(string name, DatasetType type, Datasource datasource)
+        internal DatasetVector(string name, Datasource datasource)
         {
             Name = name;
-            Type = type;
             Datasource = datasource;
             PrjCoordSys = new PrjCoordSys(PrjCoordSysType.EarthLongitudeLatitude);
             Table.Columns.Add(GeometryColumn, typeof(Geometry));
@@ -190,7 +189,6 @@ namespace SuperMap.Data
             FieldInfos.Add(new FieldInfo("SmID", FieldType.Int32));
         }
 
-        public DatasetType Type { get; private set; }
         public FieldInfos FieldInfos { get; private set; }
 
         public Recordset Query(string attributeFilter, CursorType cursorType)
@@ -316,7 +314,7 @@ namespace SuperMap.Data
             NoValue = -9999;
         }
 
-        public double NoValue { get; set; }
+        public double NoValue { get; private set; }
 
         /// <summary>The column (X) and row (Y) of the cell that holds the point.</summary>
         public System.Drawing.Point XYToGrid(Point2D point)

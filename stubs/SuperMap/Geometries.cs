@@ -261,8 +261,6 @@ namespace SuperMap.Data
         private List<Geometry> parts = new List<Geometry>();
 
         public override GeometryType Type { get { return GeometryType.GeoCompound; } }
-        public int PartCount { get { return parts.Count; } }
-        public Geometry this[int index] { get { return parts[index]; } }
 
         public int AddPart(Geometry geometry)
         {

@@ -1,7 +1,6 @@
 // Stand-in for the GIS component suite's 2D map (SuperMap.Mapping), written from the library's
 // callers. A plain map that draws nothing: it keeps its view (centre, scale, bounds), its layers with
 // their selections, and a tracking layer of tagged geometries that a caller can read back.
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using SuperMap.Data;
@@ -92,7 +91,7 @@ namespace SuperMap.Mapping
         internal IEnumerable<Layer> All { get { return items; } }
     }
 
-    public class Map : IDisposable
+    public class Map
     {
         public Map()
         {
@@ -105,9 +104,9 @@ namespace SuperMap.Mapping
 
         public TrackingLayer TrackingLayer { get; private set; }
         public Layers Layers { get; private set; }
-        public PrjCoordSys PrjCoordSys { get; set; }
+        public PrjCoordSys PrjCoordSys { get; private set; }
         public double Scale { get; set; }
-        public Rectangle2D ViewBounds { get; set; }
+        public Rectangle2D ViewBounds { get; private set; }
 
         /// <summary>Setting the centre moves the view bounds with it.</summary>
         public Point2D Center
@@ -131,6 +130,5 @@ namespace SuperMap.Mapping
 
         public void Refresh() { }
         public void RefreshTrackingLayer() { }
-        public void Dispose() { }
     }
 }

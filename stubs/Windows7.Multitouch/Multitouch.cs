@@ -58,8 +58,7 @@ namespace Windows7.Multitouch.WinForms
 
 namespace Windows7.Multitouch.Manipulation
 {
-    [Flags]
-    public enum ProcessorManipulations { None = 0, All = 0xF }
+    public enum ProcessorManipulations { All }
 
     public class ManipulationDeltaEventArgs : EventArgs
     {
