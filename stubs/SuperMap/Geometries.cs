@@ -129,7 +129,13 @@ namespace SuperMap.Data
         public Point3Ds this[int index] { get { return parts.Items[index]; } set { parts.Items[index] = value; } }
         public int AddPart(Point3Ds points) { return parts.Add(points); }
         internal List<Point3Ds> Parts { get { return parts.Items; } }
-        protected override void CopyParts() { parts = parts.Copy(); }
+
+        protected override void CopyParts()
+        {
+            base.CopyParts();
+            parts = parts.Copy();
+        }
+
         internal override IEnumerable<Point3D> Vertices3D() { return Parts.SelectMany(p => p); }
         internal List<Point2Ds> Parts2D { get { return Parts.Select(p => p.ToPoint2Ds()).ToList(); } }
     }
@@ -333,6 +339,11 @@ namespace SuperMap.Data
     public abstract class Geometry3D : Geometry
     {
         public GeoStyle3D Style3D { get; set; }
+
+        protected override void CopyParts()
+        {
+            if (Style3D != null) Style3D = new GeoStyle3D(Style3D);
+        }
 
         /// <summary>The inner point of the flat shape, at the mean height of the vertices.</summary>
         public virtual Point3D InnerPoint3D
