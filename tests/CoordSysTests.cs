@@ -53,8 +53,6 @@ namespace AlriLio.Utils.Supermap.Tests
             GeoLine line = suPrjCoordSys.Forward(Line(0, 0, 90, 45));
             Assert.Equal(10018754.17, line[0][1].X, 2);
             Assert.Equal(5621521.49, line[0][1].Y, 2);
-            GeoRegion region = suPrjCoordSys.Inverse(suPrjCoordSys.Forward(Region(10, 10, 20, 10, 20, 20)));
-            Assert.Equal(20, region[0][2].Y, 9);
             Assert.Equal(0, suPrjCoordSys.Forward((GeoLine)null).PartCount);
         }
 
@@ -68,6 +66,7 @@ namespace AlriLio.Utils.Supermap.Tests
             Assert.Equal(4, line[0][1].Y, 9);
             GeoRegion region = suPrjCoordSys.Forward(Region(0, 0, 1, 0, 1, 1));
             Assert.Equal(suPrjCoordSys.Forward(1, 1).Y, region[0][2].Y, 6);
+            Assert.Equal(1, suPrjCoordSys.Inverse(region)[0][2].Y, 9);
         }
 
         [Fact]
