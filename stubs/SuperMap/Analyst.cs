@@ -57,9 +57,6 @@ namespace SuperMap.Analyst.SpatialAnalyst
 
     public static class BufferAnalystGeometry
     {
-        /// <summary>Metres per degree along the equator, for buffers in a longitude and latitude system.</summary>
-        private const double MetresPerDegree = 111319.49079327357;
-
         public static GeoRegion CreateBuffer(Geometry geometry, BufferAnalystParameter parameter)
         {
             return CreateBuffer(geometry, parameter, null);
@@ -69,7 +66,7 @@ namespace SuperMap.Analyst.SpatialAnalyst
         public static GeoRegion CreateBuffer(Geometry geometry, BufferAnalystParameter parameter, PrjCoordSys prjCoordSys)
         {
             double distance = parameter.LeftDistance;
-            if (prjCoordSys != null && prjCoordSys.Type == PrjCoordSysType.EarthLongitudeLatitude) distance /= MetresPerDegree;
+            if (prjCoordSys != null && prjCoordSys.Type == PrjCoordSysType.EarthLongitudeLatitude) distance /= PrjCoordSys.MetresPerDegree;
             var settings = new BufferParameters(Math.Max(1, parameter.SemicircleLineSegment / 2),
                 parameter.EndType == BufferEndType.Round ? NetTopologySuite.Operation.Buffer.EndCapStyle.Round : NetTopologySuite.Operation.Buffer.EndCapStyle.Flat);
             var buffer = geometry.ToNts().Buffer(distance, settings);

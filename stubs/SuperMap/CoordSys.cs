@@ -71,6 +71,9 @@ namespace SuperMap.Data
 
     public class PrjCoordSys : IDisposable
     {
+        /// <summary>Metres per degree along the equator of the 6378137 m sphere.</summary>
+        internal const double MetresPerDegree = 111319.49079327357;
+
         private readonly MathTransform forward;
 
         public PrjCoordSys(PrjCoordSysType type)

@@ -77,7 +77,6 @@ namespace SuperMap.Realspace
 
     public class Scene
     {
-        private const double MetresPerDegree = 111319.49079327357;
         private readonly System.Windows.Forms.Control owner;
 
         internal Scene(System.Windows.Forms.Control owner)
@@ -129,7 +128,7 @@ namespace SuperMap.Realspace
         public Point3D PixelToGlobe(Point pixel)
         {
             int width = Math.Max(1, owner.Width), height = Math.Max(1, owner.Height);
-            double degreesPerPixel = Camera.Altitude / MetresPerDegree / width;
+            double degreesPerPixel = Camera.Altitude / PrjCoordSys.MetresPerDegree / width;
             double longitude = Camera.Longitude + (pixel.X - width / 2.0) * degreesPerPixel;
             double latitude = Camera.Latitude + (height / 2.0 - pixel.Y) * degreesPerPixel;
             if (Math.Abs(longitude) > 180 || Math.Abs(latitude) > 90) return Point3D.Empty;

@@ -8,9 +8,12 @@ namespace SuperMap.Data
     public class GeoStyle : IDisposable
     {
         public GeoStyle() { }
-        public GeoStyle(GeoStyle style)
+        public GeoStyle(GeoStyle style) { CopyProperties(style, this); }
+
+        /// <summary>Copies every property of a style bag onto another of its type.</summary>
+        internal static void CopyProperties(object from, object to)
         {
-            foreach (var property in GetType().GetProperties()) property.SetValue(this, property.GetValue(style));
+            foreach (var property in from.GetType().GetProperties()) property.SetValue(to, property.GetValue(from));
         }
 
         public int MarkerSymbolID { get; set; }
@@ -32,10 +35,7 @@ namespace SuperMap.Data
     public class GeoStyle3D : IDisposable
     {
         public GeoStyle3D() { }
-        public GeoStyle3D(GeoStyle3D style)
-        {
-            foreach (var property in GetType().GetProperties()) property.SetValue(this, property.GetValue(style));
-        }
+        public GeoStyle3D(GeoStyle3D style) { GeoStyle.CopyProperties(style, this); }
 
         public Color LineColor { get; set; }
         public Color FillForeColor { get; set; }
