@@ -2056,14 +2056,14 @@ namespace AlriLio.Utils.Supermap {
             }
             else if (geometry is GeoLine) {
                 GeoLine geoLine = geometry as GeoLine;
-                GeoLine3D geoLine3D = null;
+                GeoLine3D geoLine3D = new GeoLine3D();
                 for (int i = 0; i < geoLine.PartCount; i++) {
                     Point3Ds point3DS = new Point3Ds();
                     for (int j = 0; j < geoLine[i].Count; j++) {
                         dElevation = GetElevation(new Point3D(geoLine[i][j].X, geoLine[i][j].Y, 0), scene) + height;
                         point3DS.Add(new Point3D(geoLine[i][j].X, geoLine[i][j].Y, dElevation));
                     }
-                    geoLine3D = new GeoLine3D(point3DS);
+                    geoLine3D.AddPart(point3DS);
                 }
                 geometry3D = geoLine3D;
             }
@@ -2124,7 +2124,7 @@ namespace AlriLio.Utils.Supermap {
             }
             else if (geometry is GeoLine) {
                 GeoLine geoLine = geometry as GeoLine;
-                GeoLine3D geoLine3D = null;
+                GeoLine3D geoLine3D = new GeoLine3D();
                 for (int i = 0; i < geoLine.PartCount; i++) {
                     Point3Ds point3DS = new Point3Ds();
                     for (int j = 0; j < geoLine[i].Count; j++) {
@@ -2146,7 +2146,7 @@ namespace AlriLio.Utils.Supermap {
                         }
                         point3DS.Add(new Point3D(geoLine[i][j].X, geoLine[i][j].Y, dElevation));
                     }
-                    geoLine3D = new GeoLine3D(point3DS);
+                    geoLine3D.AddPart(point3DS);
                 }
                 geometry3D = geoLine3D;
             }

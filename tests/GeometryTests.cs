@@ -37,6 +37,10 @@ namespace AlriLio.Utils.Supermap.Tests
             Assert.Equal(5, ((GeoLine3D)suSuperMap.Geometry2DTo3D(line, 5))[0][1].Z);
             Assert.Equal(0, ((GeoLine3D)suSuperMap.Geometry2DTo3D(line))[0][1].Z);
             Assert.Equal(4, ((GeoPoint3D)suSuperMap.Geometry2DTo3D(new GeoPoint(8, 2), Grid())).Z);
+            GeoLine twoParts = Line(2, 2, 8, 2);
+            twoParts.AddPart(Points(2, 8, 8, 8));
+            var fromGrid = (GeoLine3D)suSuperMap.Geometry2DTo3D(twoParts, Grid());
+            Assert.Equal(new[] { 3.0, 4, 1, 2 }, Enumerable.Range(0, fromGrid.PartCount).SelectMany(i => fromGrid[i]).Select(p => p.Z));
 
             using (var control = new SceneControl())
             {
@@ -46,6 +50,8 @@ namespace AlriLio.Utils.Supermap.Tests
                 var region = (GeoRegion3D)suSuperMap.Geometry2DTo3D(Region(2, 8, 8, 8, 8, 2), scene);
                 Assert.Equal(new[] { 1.0, 2, 4 }, region[0].Select(p => p.Z));
                 Assert.Equal(16, ((GeoPoint3D)suSuperMap.Geometry2DTo3D(new GeoPoint(8, 2), scene, 2)).Z);
+                var raised = (GeoLine3D)suSuperMap.Geometry2DTo3D(twoParts, scene, 2.5);
+                Assert.Equal(new[] { 15.5, 16.5, 13.5, 14.5 }, Enumerable.Range(0, raised.PartCount).SelectMany(i => raised[i]).Select(p => p.Z));
                 Assert.Equal(3, ((GeoPoint3D)suSuperMap.Convert2DTo3D(scene, new GeoPoint(2, 2))).Z);
                 Assert.Equal(2, suSuperMap.ConvertToRegion3D(scene, Region(8, 8, 9, 9, 8, 9))[0][0].Z);
                 Assert.Equal(4, suSuperMap.ConvertToLine3D(scene, Line(2, 8, 8, 2))[0][1].Z);
