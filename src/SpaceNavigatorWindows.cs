@@ -245,7 +245,7 @@ namespace AlriLio.Utils.Supermap
                         Point2D point = GetLatitudeLongitude(camera, Translation);
                         // A zero point means the offset was inside the dead zone or could not be
                         // computed.
-                        if (!sign && point.X != 0 && point.Y != 0)
+                        if (!sign && (point.X != 0 || point.Y != 0))
                         {
                             //获取视点位置时就已经使用角度转换成弧度了，所以可直接用于赋值修改
                             camera.Longitude += point.X;
@@ -641,7 +641,7 @@ namespace AlriLio.Utils.Supermap
             try
             {
                 double axisY = Math.Abs(position.Z);
-                if (position.X < -tolerance)
+                if (position.Z < -tolerance)
                 {
                     axisY = axisY * 5 / 3;
                 }

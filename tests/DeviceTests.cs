@@ -226,6 +226,11 @@ namespace AlriLio.Utils.Supermap.Tests
                 Assert.Equal(357, Step(control.Scene, start, ry: -5).Heading);
                 start.Heading = 355;
                 Assert.Equal(5, Step(control.Scene, start, ry: 10).Heading);
+                start.Heading = 0;
+                Camera north = Step(control.Scene, start, tz: -400);
+                Assert.True(north.Longitude == 10 && north.Latitude > 20);
+                Camera east = Step(control.Scene, start, tx: 400);
+                Assert.True(east.Longitude > 10 && east.Latitude == 20);
             }
         }
 
@@ -292,7 +297,13 @@ namespace AlriLio.Utils.Supermap.Tests
             Point2D forward = SpaceNavigatorWindows.GetLatitudeLongitude(camera, new Vector3DClass { X = 9, Z = -30 });
             Assert.Equal(0, forward.X, 12);
             Assert.True(forward.Y > 0);
-            Assert.True(SpaceNavigatorWindows.GetLatitudeLongitude(camera, new Vector3DClass { Z = 30 }).Y < 0);
+            Point2D push = SpaceNavigatorWindows.GetLatitudeLongitude(camera, new Vector3DClass { Z = 40 });
+            Point2D pull = SpaceNavigatorWindows.GetLatitudeLongitude(camera, new Vector3DClass { Z = -40 });
+            Assert.Equal((40 * 5 / 3.0 - 10) / 30, pull.Y / -push.Y, 6);
+            Point2D right = SpaceNavigatorWindows.GetLatitudeLongitude(camera, new Vector3DClass { X = 40, Z = 40 });
+            Point2D left = SpaceNavigatorWindows.GetLatitudeLongitude(camera, new Vector3DClass { X = -40, Z = 40 });
+            Assert.Equal(-right.X, left.X, 12);
+            Assert.Equal(right.Y, left.Y, 12);
         }
     }
 }
