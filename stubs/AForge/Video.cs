@@ -78,12 +78,16 @@ namespace AForge.Video.DirectShow
             if (finished != null) finished(this, reason);
         }
 
-        /// <summary>The frame's delay in milliseconds (the GIF stores hundredths of a second), 40 when absent.</summary>
+        /// <summary>
+        /// The frame's delay in milliseconds (the GIF stores hundredths of a second), 40 when absent.
+        /// The property holds every frame's delay, or (libgdiplus) only the active frame's.
+        /// </summary>
         private static int Delay(Image video, int frame)
         {
             try
             {
-                int delay = BitConverter.ToInt32(video.GetPropertyItem(FrameDelayTag).Value, frame * 4) * 10;
+                byte[] delays = video.GetPropertyItem(FrameDelayTag).Value;
+                int delay = BitConverter.ToInt32(delays, delays.Length > 4 ? frame * 4 : 0) * 10;
                 return delay > 0 ? delay : 40;
             }
             catch (Exception)
