@@ -396,8 +396,9 @@ namespace AlriLio.Utils.Supermap
                     _formScene.Scene.Pitch(tiltzoomFactor);
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                PrintInfo("StackErr: " + ex.StackTrace + "\nErrMessage: " + ex.Message);
             }
         }
 
@@ -410,6 +411,7 @@ namespace AlriLio.Utils.Supermap
         /// </summary>
         private static void PrintInfo(string strInfo)
         {
+            LoggingService.Error(strInfo);
         }
 
         #endregion

@@ -27,9 +27,11 @@ namespace AlriLio.Utils.Supermap
         {
             if (scene == null || string.IsNullOrEmpty(videoFile) || playSetting == null) return;
             if (!File.Exists(videoFile)) throw new FileNotFoundException(string.Format("视频文件：{0} 不存在。", videoFile));
-            // The projection image is created once for the first scene and reused on later calls,
-            // even if a different scene is passed.
+            // The projection image is created once for a scene and reused on later calls; another
+            // scene first releases the player from the one before.
+            if (m_scene != scene) Dispose();
             if (m_projectionImage == null) m_projectionImage = new ProjectionImage(scene);
+            m_scene = scene;
             // Removing before adding keeps scene_Closed subscribed only once when Play is called
             // again.
             scene.Closed -= new SuperMap.UI.SceneClosedEventHandler(scene_Closed);
@@ -44,6 +46,7 @@ namespace AlriLio.Utils.Supermap
         }
 
         ProjectionImage m_projectionImage = null;
+        Scene m_scene = null;
         FileVideoSource fileVideoSource = null;
         bool isLoop = true;
 
@@ -79,9 +82,14 @@ namespace AlriLio.Utils.Supermap
             try
             {
                 // Only a normal end of the file restarts playback when looping; a stop or an error
-                // ends it.
+                // ends it. The finished source raises this on its own thread, so it is let go
+                // rather than stopped: Stop would wait on that very thread.
                 if (reason == AForge.Video.ReasonToFinishPlaying.EndOfStreamReached && isLoop)
-                    Play(fileVideoSource.Source);
+                {
+                    string videoFile = fileVideoSource.Source;
+                    fileVideoSource = null;
+                    Play(videoFile);
+                }
             }
             catch (Exception exp)
             {
@@ -124,6 +132,11 @@ namespace AlriLio.Utils.Supermap
             {
                 m_projectionImage.Dispose();
                 m_projectionImage = null;
+            }
+            if (m_scene != null)
+            {
+                m_scene.Closed -= new SuperMap.UI.SceneClosedEventHandler(scene_Closed);
+                m_scene = null;
             }
         }
         #endregion

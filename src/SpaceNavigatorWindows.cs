@@ -102,20 +102,24 @@ namespace AlriLio.Utils.Supermap
         #region StartSpaceNavigator方法
         /// <summary>
         /// Scene overload. It stores the scene and altitude limits and starts the scene timer;
-        /// Timer_Tick works on this scene when no SceneControl is started.
+        /// Timer_Tick works on this scene when no SceneControl is started. With no device,
+        /// nothing is stored and the timer stays off.
         /// </summary>
         public void StartSpaceNavigator(Scene scene, double[] altitudes)
         {
             try
             {
-                if (_scene != null)
+                if (this._device != null)
                 {
-                    this.EndSpaceNavigator();
+                    if (_scene != null)
+                    {
+                        this.EndSpaceNavigator();
+                    }
+                    this.altitudes = altitudes;
+                    this._scene = scene;
+                    // The scene timer ticks every 100 ms once enabled.
+                    scenetimer.Enabled = true;
                 }
-                this.altitudes = altitudes;
-                this._scene = scene;
-                // The scene timer ticks every 100 ms once enabled.
-                scenetimer.Enabled = true;
             }
             catch(System.Exception ex)
             {
@@ -237,9 +241,9 @@ namespace AlriLio.Utils.Supermap
                         if (Math.Abs(rotationx) >=0.3&&Math.Abs(Translation.Z) < 100)
                         {
                             sign = true;
-                            // The modulo keeps the sum below 90 in magnitude. For example, 85 + 10
-                            // gives 5.
-                            camera.Tilt=(camera.Tilt +rotationx)%90;
+                            // The tilt stays within 0..90. For example, 85 + 10 gives 90 and
+                            // 5 - 10 gives 0.
+                            camera.Tilt = Math.Max(0, Math.Min(90, camera.Tilt + rotationx));
                             LoggingService.Debug("Tilt" + camera.Tilt.ToString());
                         }
                         Point2D point = GetLatitudeLongitude(camera, Translation);
@@ -283,14 +287,13 @@ namespace AlriLio.Utils.Supermap
                         }
                         if (sign)
                         {
-                            // Raised with a null sender and null arguments, before the camera
-                            // is written back.
-                            if (CameraChanged != null) CameraChanged(null, null);
                             scene.IsFirstPersonView = false;
                             scene.Camera = camera;
                             // Stops any running flight so it does not override the camera just
                             // set.
                             scene.StopFly();
+                            // Raised once the new camera is in place.
+                            if (CameraChanged != null) CameraChanged(this, EventArgs.Empty);
                         }
                     }
 
@@ -464,10 +467,13 @@ namespace AlriLio.Utils.Supermap
             try
             {
                 LoggingService.Debug("开始释放空间鼠标...");
-                // Only a connected device is released. Clearing _Instance makes the next Instance
-                // access build and connect a new object.
+                // Only a connected device is released, and its timers are stopped first so that no
+                // tick reaches it again. Clearing _Instance makes the next Instance access build
+                // and connect a new object.
                 if (_device != null && _device.IsConnected)
                 {
+                    EndSpaceNavigator();
+                    EndMapNavigator();
                     _device.Disconnect();
                     _Instance = null;
                     GC.Collect();

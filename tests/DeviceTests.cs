@@ -217,7 +217,7 @@ namespace AlriLio.Utils.Supermap.Tests
             {
                 var start = new Camera { Longitude = 10, Latitude = 20, Altitude = 1000, Heading = 2, Tilt = 85 };
                 Camera tilted = Step(control.Scene, start, 300, 600, 30, 20, -5);
-                Assert.Equal(new[] { 10.0, 20, 1000, 2, 5 }, new[] { tilted.Longitude, tilted.Latitude, tilted.Altitude, tilted.Heading, tilted.Tilt });
+                Assert.Equal(new[] { 10.0, 20, 1000, 2, 90 }, new[] { tilted.Longitude, tilted.Latitude, tilted.Altitude, tilted.Heading, tilted.Tilt });
                 Camera panned = Step(control.Scene, start, 300, 600, 30, 0, -5);
                 Assert.Equal(new[] { 1000.0, 2, 85 }, new[] { panned.Altitude, panned.Heading, panned.Tilt });
                 Assert.True(panned.Longitude > 10 && panned.Latitude < 20);
@@ -231,6 +231,8 @@ namespace AlriLio.Utils.Supermap.Tests
                 Assert.True(north.Longitude == 10 && north.Latitude > 20);
                 Camera east = Step(control.Scene, start, tx: 400);
                 Assert.True(east.Longitude > 10 && east.Latitude == 20);
+                start.Tilt = 5;
+                Assert.Equal(0, Step(control.Scene, start, rx: -20).Tilt);
             }
         }
 
