@@ -85,6 +85,8 @@ namespace AlriLio.Utils.Supermap
         public void ShowGeometry(Map map, Geometry geometry)
         {
             if (map == null||geometry == null) return;
+            // A flash still running on another map or scene leaves it first.
+            ClearTrackLayer();
             superMapObject = map;
             // A clone is kept so that the caller's geometry is never restyled or disposed by the
             // helper.
@@ -108,6 +110,7 @@ namespace AlriLio.Utils.Supermap
         public void ShowGeometry(Map map, Geometry geometry, GeoStyle geoStyle)
         {
             if (map == null || geometry == null || geoStyle == null) return;
+            ClearTrackLayer();
             superMapObject = map;
             OGeometry = geometry.Clone();
             Style = new GeoStyle(geoStyle);
@@ -123,6 +126,7 @@ namespace AlriLio.Utils.Supermap
         public void ShowGeometry(Scene scene, Geometry geometry, GeoStyle3D geoStyle3D)
         {
             if (scene == null || geometry == null || geoStyle3D == null) return;
+            ClearTrackLayer();
             superMapObject = scene;
             OGeometry = geometry.Clone();
             Style3D = new GeoStyle3D(geoStyle3D);
@@ -240,12 +244,25 @@ namespace AlriLio.Utils.Supermap
         }
 
         /// <summary>
+        /// Removes this helper's shape from the map or scene it flashes on.
+        /// </summary>
+        private void ClearTrackLayer()
+        {
+            if (superMapObject is Map)
+            {
+                ClearTrackLayer(superMapObject as Map, trackTag);
+                (superMapObject as Map).RefreshTrackingLayer();
+            }
+            else if (superMapObject is Scene) ClearTrackLayer(superMapObject as Scene, trackTag);
+        }
+
+        /// <summary>
         /// 释放资源
         /// </summary>
         public void Dispose()
         {
-            // The tracking-layer shape is not removed here, so any frame still shown stays on the
-            // map or scene.
+            // A frame still shown is removed before the map or scene is let go.
+            ClearTrackLayer();
             if (superMapObject != null) superMapObject = null;
             if (style != null) 
             {

@@ -121,12 +121,12 @@ namespace AlriLio.Utils.Supermap
             _trackingLayer3DController = new suTrackingLayer3DController(scene);
         }
         /// <summary>
-        /// The finalizer calls Dispose(), which passes true, so managed objects are also released
-        /// on the finalizer thread.
+        /// The finalizer passes false, so the managed objects, the timer among them, are not
+        /// touched on the finalizer thread.
         /// </summary>
         ~suShowEffact()
         {
-            Dispose();
+            Dispose(false);
         }
         /// <summary>
         /// 释放资源
@@ -134,7 +134,7 @@ namespace AlriLio.Utils.Supermap
         public void Dispose()
         {
             Dispose(true);
-            GC.SuppressFinalize(true);
+            GC.SuppressFinalize(this);
         }
 
         /// <summary>
@@ -147,22 +147,17 @@ namespace AlriLio.Utils.Supermap
 
             if (disposing)
             {
-                // Released in this order: the tracking controllers, then the style, then the
-                // timer. The timer is set to null, so a tick arriving after Dispose would fail.
+                // Released in this order: the tracking controllers, the geometry, then the style,
+                // then the timer. The timer is set to null, so a tick arriving after Dispose would
+                // fail.
                 if (_trackingLayerController != null)
                     _trackingLayerController.Dispose();
                 if (_trackingLayer3DController != null)
                 {
                     _trackingLayer3DController.Dispose();
                 }
-                if (_scene != null)
-                {
-                    if (_map != null)
-                    {
-                        if (_geometry != null)
-                            _geometry.Dispose();
-                    }
-                }
+                if (_geometry != null)
+                    _geometry.Dispose();
                 if (_style != null)
                     _style.Dispose();
 
@@ -335,9 +330,12 @@ namespace AlriLio.Utils.Supermap
                 return;
             }
             // Geometry is stored as a 2D version when Get2DMetry gives one. Otherwise it is stored
-            // as a clone, so the animation never holds the caller's object.
+            // as a clone, so the animation never holds the caller's object. The geometry of an
+            // earlier call is released.
+            if (_geometry != null)
+                _geometry.Dispose();
             _geometry = suSuperMap.Get2DMetry(oGeometry);
-            if (_geometry == null)
+            if (_geometry == null || _geometry == oGeometry)
             {
                 //针对需要三维的情况，会这样进行处理。
                 _geometry = oGeometry.Clone();
@@ -402,8 +400,10 @@ namespace AlriLio.Utils.Supermap
 
                 return;
             }
+            if (_geometry != null)
+                _geometry.Dispose();
             _geometry = suSuperMap.Get2DMetry(oGeometry);
-            if (_geometry == null)
+            if (_geometry == null || _geometry == oGeometry)
             {
                 //针对需要三维的情况，会这样进行处理。
                 _geometry = oGeometry.Clone();
@@ -540,8 +540,8 @@ namespace AlriLio.Utils.Supermap
                             if (_currentNumber % 2 == 0)
                             {
                                 // This cast assumes _geometry is a GeoPoint. The type check in the
-                                // switch guarantees that.
-                                GeoPoint geoPoint = _geometry as GeoPoint;
+                                // switch guarantees that. The copy is this tick's own.
+                                GeoPoint geoPoint = _geometry.Clone() as GeoPoint;
                                 Point2Ds mvarPoint2Ds = new Point2Ds();
                                 GeoLine geoLine = new GeoLine();
                                 GeoCompound pCompt = new GeoCompound();
@@ -601,7 +601,7 @@ namespace AlriLio.Utils.Supermap
                             }
 
                             GeoRegion geoRegion = null;
-                            geoLine = (GeoLine)_geometry;
+                            geoLine = (GeoLine)_geometry.Clone();
                             BufferAnalystParameter mvarBufferParam = new BufferAnalystParameter();
 
                             mvarBufferParam.EndType = BufferEndType.Flat;
@@ -624,8 +624,8 @@ namespace AlriLio.Utils.Supermap
                                 if (_currentNumber > 1)
                                     RemoveEvent(EFFACT_LINE);
                                 _trackingLayerController.Show(EFFACT_LINE, geoRegion, _style, EFFACT_LINE);
+                                geoRegion.Dispose();
                             }
-                            geoRegion.Dispose();
                         }
                         else
                         {
@@ -638,7 +638,7 @@ namespace AlriLio.Utils.Supermap
                             }
                             else
                             {
-                                geoLine = (GeoLine)_geometry;
+                                geoLine = (GeoLine)_geometry.Clone();
                                 double dGeometryLen = 0;
                                 dGeometryLen = geoLine.Length;
 
@@ -658,8 +658,7 @@ namespace AlriLio.Utils.Supermap
                                 }
                             }
                         }
-                        // This disposes the object that _geometry points to, because geoLine was
-                        // cast from _geometry.
+                        // geoLine is this tick's copy of _geometry.
                         geoLine.Dispose();
                         break;
                     }
@@ -709,6 +708,7 @@ namespace AlriLio.Utils.Supermap
                                     if (_currentNumber > 1)
                                         RemoveEvent(EFFACT_REGION);
                                     _trackingLayerController.Show(EFFACT_REGION, geoTempRegion, _style, EFFACT_REGION);
+                                    geoTempRegion.Dispose();
                                 }
                                 geoTempRegion = null;
                             }
@@ -810,15 +810,14 @@ namespace AlriLio.Utils.Supermap
             {
                 #region 点图元
                 case SmTextShowMode.ssmPoint:
-                    GeoPoint mvarGeoPoint = _geometry as GeoPoint;
+                    GeoPoint mvarGeoPoint = _geometry.Clone() as GeoPoint;
 
                     part.X = mvarGeoPoint.X;
                     part.Y = mvarGeoPoint.Y;
                     part.Text = _textShow;
                     _geoText.AddPart(part);
                     _geoText.TextStyle = _textStyle;
-                    // This disposes the object that _geometry refers to, since the as-cast does
-                    // not copy it. ShowText runs after the timer has stopped.
+                    // Only the copy is disposed; _geometry stays for Dispose to release.
                     mvarGeoPoint.Dispose();
                     break;
                 #endregion
@@ -829,7 +828,7 @@ namespace AlriLio.Utils.Supermap
                     part.X = 0;
                     part.Y = 0;
                     _geoText.AddPart(part);
-                    mvarGeoLine = (GeoLine)_geometry;
+                    mvarGeoLine = (GeoLine)_geometry.Clone();
                     // The part added above is discarded once _geoText is replaced by the
                     // along-line text.
                     _geoText = GeoText.MakeAlongLineText(_textShow, mvarGeoLine);
@@ -852,7 +851,7 @@ namespace AlriLio.Utils.Supermap
                 #region 面图元
                 case SmTextShowMode.ssmRegion:
                     GeoRegion geoRegion = null;
-                    geoRegion = (GeoRegion)_geometry;
+                    geoRegion = (GeoRegion)_geometry.Clone();
                     Point2D mvarPoint2D = geoRegion.InnerPoint;
                     part.X = mvarPoint2D.X;
                     part.Y = mvarPoint2D.Y;
@@ -1068,7 +1067,8 @@ namespace AlriLio.Utils.Supermap
                                         }
                                         else if (mvarGE != null)
                                             mvarGeometry.AddPart(mvarGE);
-                                        mvarGE.Dispose();
+                                        if (mvarGE != null)
+                                            mvarGE.Dispose();
                                     } while (mvarRecordset.MoveNext());
 
                                     // Each call creates a new instance and does not keep it. Its
@@ -1079,9 +1079,9 @@ namespace AlriLio.Utils.Supermap
                                     mvarEffact.ClearLastTimeDraw = true;
                                     mvarEffact.ShowGeometryEffect(mvarGeometry, "", 0);
                                 }
+                                mvarRecordset.Dispose();
                             }
                             mvarGeometry.Dispose();
-                            mvarRecordset.Dispose();
                         }
                     }
                 }
@@ -1116,7 +1116,8 @@ namespace AlriLio.Utils.Supermap
                         }
                         else if (mvarGE != null)
                             mvarGeoCompound.AddPart(mvarGE);
-                        mvarGE.Dispose();
+                        if (mvarGE != null)
+                            mvarGE.Dispose();
                         // This loop checks IsEOF after advancing, unlike the MoveNext loops in the
                         // other overloads.
                         osmRecordset.MoveNext();
@@ -1194,7 +1195,8 @@ namespace AlriLio.Utils.Supermap
                         }
                         else if (mvarGE != null)
                             geometry.AddPart(mvarGE);
-                        mvarGE.Dispose();
+                        if (mvarGE != null)
+                            mvarGE.Dispose();
                     } while (recorset.MoveNext());
 
                     suShowEffact effect = new suShowEffact(supermap);
@@ -1202,9 +1204,9 @@ namespace AlriLio.Utils.Supermap
                     effect.ClearLastTimeDraw = true;
                     effect.ShowGeometryEffect(geometry, "", 0);
                 }
+                recorset.Dispose();
             }
             geometry.Dispose();
-            recorset.Dispose();
         }
 
         public void Show(DatasetVector datasetVector)

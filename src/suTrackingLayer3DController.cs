@@ -53,7 +53,7 @@ namespace AlriLio.Utils.Supermap
 
             mvarAlreadyDisposed = true;
 
-            GC.SuppressFinalize(true);
+            GC.SuppressFinalize(this);
         }
 
         /// <summary>
@@ -150,8 +150,11 @@ namespace AlriLio.Utils.Supermap
                 oGeometry3D = oGeoLine3D;
                 gl.Dispose();
             }
-            // If the geometry type matches none of the branches above, oGeometry3D is still null
-            // when the style is assigned below.
+            // A geometry type that matches none of the branches above is not shown.
+            if (oGeometry3D == null)
+            {
+                return;
+            }
             if (null == strTag  ||  0 == strTag.Length )
             {
                 strGuid = Guid.NewGuid().ToString();

@@ -45,11 +45,11 @@ namespace AlriLio.Utils.Supermap
 
 
         /// <summary>
-        /// The finalizer calls Clear, which touches the map from the finalizer thread.
+        /// The finalizer passes false, so the map is not touched from the finalizer thread.
         /// </summary>
         ~suTrackingLayerController()
         {
-            Dispose();
+            Dispose(false);
         }
 
         /// <summary>
@@ -58,7 +58,7 @@ namespace AlriLio.Utils.Supermap
         public void Dispose()
         {
             Dispose(true);
-            GC.SuppressFinalize(true);
+            GC.SuppressFinalize(this);
         }
 
 
@@ -68,7 +68,7 @@ namespace AlriLio.Utils.Supermap
 
             // Clear runs while the map is still set, so tracked items are removed from the layer
             // before the references are dropped.
-            Clear();
+            if (disposing) Clear();
 
             mvarStyle = null;
             mvarHtObject = null;
@@ -193,7 +193,6 @@ namespace AlriLio.Utils.Supermap
                 {
                     Remove(strGuid);
                 }
-                mvarHtObject.Add(strGuid);
                 if (bEnsureVisible)
                 {
                     // Zooms to the geometry before it is added. The 4 is passed through to
@@ -213,9 +212,9 @@ namespace AlriLio.Utils.Supermap
                 {
                     oGeometry.Style = oStyle;
                 }
-                // Any failure here is swallowed. By then the tag is already in the list even if
-                // the add did not happen.
+                // Any failure here is swallowed. The tag is listed only once the add has happened.
                 mvarSuperMap.TrackingLayer.Add(oGeometry, strGuid);
+                mvarHtObject.Add(strGuid);
 
 
             }
@@ -314,7 +313,6 @@ namespace AlriLio.Utils.Supermap
                 {
                     Remove(strGuid);
                 }
-                mvarHtObject.Add(strGuid);
 
 
                 // The text style is fixed: bold blue text on an opaque white background, 40 high
@@ -349,6 +347,7 @@ namespace AlriLio.Utils.Supermap
                     oGeometry.Style = oStyle;
                     mvarSuperMap.TrackingLayer.Add(oGeometry, strGuid);
                 }
+                mvarHtObject.Add(strGuid);
                 mvarSuperMap.Refresh();
 
 
@@ -411,10 +410,10 @@ namespace AlriLio.Utils.Supermap
             int nIndex = 0;
             try
             {
+                // IndexOf returns a negative value when the tag is not on the layer. In that case
+                // only the local list is cleaned up.
                 nIndex = mvarSuperMap.TrackingLayer.IndexOf(objectName);
-                // Unlike the 3D version, this does not check the index. A missing tag throws, the
-                // exception is swallowed, and the tag is left in the list.
-                mvarSuperMap.TrackingLayer.Remove(nIndex);
+                if (nIndex >= 0) mvarSuperMap.TrackingLayer.Remove(nIndex);
                 if (mvarHtObject.Contains(objectName))
                 {
                     mvarHtObject.Remove(objectName);

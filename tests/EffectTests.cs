@@ -63,8 +63,12 @@ namespace AlriLio.Utils.Supermap.Tests
         {
             Assert.Equal(Types("GeoRegion", "GeoRegion", "GeoRegion", "GeoRegion", "GeoRegion", "GeoLine", "GeoLine", "GeoLine", "GeoLine", "GeoLine", "GeoText"),
                 Types(Animate(e => e.SetShowMode = suShowEffact.SFmLineShowMode.lsmBuffer, Line(0, 0, 10000, 0), "road")));
+            GeoLine road = Line(0, 0, 10000, 0);
             Assert.Equal(new[] { "GeoLine/7dffff00", "GeoLine/7dff0000", "GeoLine/7dffff00", "GeoLine/7dff0000", "GeoText/Red" },
-                Animate(e => { }, Line(0, 0, 10000, 0), "road"));
+                Animate(e => { }, road, "road"));
+            Assert.Null(road.Style);
+            Assert.Equal(Types("", "", "", "", "", "GeoLine", "GeoLine", "GeoLine", "GeoLine", "GeoLine", "GeoLine"),
+                Types(Animate(e => e.SetShowMode = suShowEffact.SFmLineShowMode.lsmBuffer, Line(5, 5, 5, 5), "")));
             string[] regionFrames = Animate(e => e.SetShowMode = suShowEffact.SFmLineShowMode.lsmBuffer, Region(0, 0, 1000, 0, 1000, 1000), "");
             Assert.Equal(11, regionFrames.Length);
             Assert.All(regionFrames, f => Assert.Equal("GeoRegion", Types(f)[0]));
@@ -125,7 +129,7 @@ namespace AlriLio.Utils.Supermap.Tests
         private static DatasetVector Cities(Map map)
         {
             var dataset = Dataset(new Workspace(), "pts", DatasetType.Point, new FieldInfo[0],
-                new object[] { new GeoPoint(1, 1) }, new object[] { new GeoPoint(2, 2) }, new object[] { new GeoPoint(3, 3) });
+                new object[] { new GeoPoint(1, 1) }, new object[] { new GeoPoint(2, 2) }, new object[] { new GeoPoint(3, 3) }, new object[] { null });
             map.Layers.Add(dataset, true).Selection.Add(3);
             return dataset;
         }
@@ -135,14 +139,14 @@ namespace AlriLio.Utils.Supermap.Tests
         {
             var map = new Map();
             DatasetVector dataset = Cities(map);
-            suShowEffact.ShowHighLight(new[] { "1", "2" }, "pts@mem", map);
+            suShowEffact.ShowHighLight(new[] { "1", "2", "4" }, "pts@mem", map);
             Assert.Empty(map.FindSelection(true));
             var compound = (GeoCompound)map.TrackingLayer.Get(0);
             Assert.Equal(new Rectangle2D(new Point2D(1, 1), new Point2D(2, 2)), compound.Bounds);
             Assert.True(PumpUntil(() => map.TrackingLayer.Count == 2));
 
             var byDataset = new Map();
-            suShowEffact.ShowHighLight(new[] { "3" }, dataset, byDataset);
+            suShowEffact.ShowHighLight(new[] { "3", "4" }, dataset, byDataset);
             Assert.Equal(new Point2D(3, 3), ((GeoCompound)byDataset.TrackingLayer.Get(0)).Bounds.Center);
             var byRecordset = new Map();
             suShowEffact.ShowHighLight(byRecordset, dataset.Query("SmID > 1", CursorType.Static));
@@ -211,7 +215,7 @@ namespace AlriLio.Utils.Supermap.Tests
             }
             helper.Dispose();
             Support.Pump(600);
-            Assert.Equal(1, map.TrackingLayer.Count);
+            Assert.Equal(0, map.TrackingLayer.Count);
         }
     }
 }

@@ -122,6 +122,7 @@ namespace AlriLio.Utils.Supermap.Tests
                 var line3D = new GeoLine3D(new Point3Ds { new Point3D(0, 0, 10), new Point3D(10, 0, 30) });
                 controller.Show(line3D, new GeoStyle3D { LineColor = Color.Green }, "l3");
                 layer.Add(new GeoPoint3D(9, 9, 9), "other");
+                controller.Show(new GeoText(), "t");
                 Assert.Equal(5, layer.Count);
 
                 var point = (GeoPoint3D)controller.GetObjectEvent(this, "p");
