@@ -118,7 +118,7 @@ namespace AlriLio.Utils.Supermap
                     sCoordInfo.Append("第二点经线\t" + osmPrjCoordSysPar.SecondPointLongitude.ToString("f6"));
                     sCoordInfo.AppendLine();
 
-                    sCoordInfo.Append("地理坐标系\t" + osmGeoSpheroid.Name);
+                    sCoordInfo.Append("地理坐标系\t" + osmGeoCoordSys.Name);
                     sCoordInfo.AppendLine();
 
                     sCoordInfo.Append("大地参照系\t" + osmGeoDatum.Name);

@@ -424,7 +424,7 @@ namespace AlriLio.Utils.Supermap {
                 // and height into the camera field of view. For example, with a 90 degree FOV,
                 // tan(45°) = 1, so a width of 100 gives 50.
                 var tan = bounds.Width / Math.Tan(Math.PI * scene.CameraFOV / 360.0) / 2.0;
-                var cos = bounds.Height / Math.Cos(Math.PI * scene.CameraFOV / 360.0) / 2.0;
+                var cos = bounds.Height / Math.Tan(Math.PI * scene.CameraFOV / 360.0) / 2.0;
                 height = tan > cos ? tan : cos;
             }
             return height;
@@ -1169,7 +1169,6 @@ namespace AlriLio.Utils.Supermap {
                     }
                     rcdResult.MoveNext();
                 }
-                rcdResult.Dispose();
 
                 // The point and the chosen road are both projected, so the segment search and the
                 // direction are measured in the same planar system.
@@ -1198,6 +1197,7 @@ namespace AlriLio.Utils.Supermap {
                 resultSegment.Dispose();
                 line1.Dispose();
             }
+            if (rcdResult != null) rcdResult.Dispose();
             geoPoint.Dispose();
             return angle;
         }
@@ -1724,33 +1724,38 @@ namespace AlriLio.Utils.Supermap {
 
             Recordset rcdPoint3D = point3Ddataset.Query("", CursorType.Dynamic);
             rcdPoint3D.Batch.Begin();
-            rcdPoint2D.MoveFirst();
-            while (!rcdPoint2D.IsEOF) {
-                point = rcdPoint2D.GetGeometry() as GeoPoint;
-                // Points without elevation are logged and left out, so the 3D dataset can have
-                // fewer records. A value that is present but not numeric makes double.Parse throw
-                // and stops the conversion in the middle of the batch.
-                if (rcdPoint2D.GetFieldValue(elevation) == null) {
-                    LoggingService.Error(string.Format("调用ConvertLineTo3D方法失败，由二维点数据转换为三维点数据时出错，获取点[{0}]的高程为空。", rcdPoint2D.GetID()));
-                }
-                else {
-                    //生成三维点
-                    double dminElevation = double.Parse(rcdPoint2D.GetFieldValue(elevation).ToString());
-                    point3D = new GeoPoint3D(point.X, point.Y, dminElevation);
-                    attributesname2D.Clear();
-                    for (int ifieldindex = 0; ifieldindex < fieldInfos2D.Count; ifieldindex++) {
-                        FieldInfo fieldInfo = fieldInfos2D[ifieldindex];
-                        if (!fieldInfo.IsSystemField)
-                            attributesname2D[fieldInfo.Name] = rcdPoint2D.GetFieldValue(fieldInfo.Name);
+            try {
+                rcdPoint2D.MoveFirst();
+                while (!rcdPoint2D.IsEOF) {
+                    point = rcdPoint2D.GetGeometry() as GeoPoint;
+                    // Points without elevation are logged and left out, so the 3D dataset can have
+                    // fewer records. A value that is present but not numeric makes double.Parse throw
+                    // and stops the conversion; the points before it are still written.
+                    if (rcdPoint2D.GetFieldValue(elevation) == null) {
+                        LoggingService.Error(string.Format("调用ConvertLineTo3D方法失败，由二维点数据转换为三维点数据时出错，获取点[{0}]的高程为空。", rcdPoint2D.GetID()));
                     }
-                    rcdPoint3D.AddNew(point3D, attributesname2D);
-                    point3D.Dispose();
+                    else {
+                        //生成三维点
+                        double dminElevation = double.Parse(rcdPoint2D.GetFieldValue(elevation).ToString());
+                        point3D = new GeoPoint3D(point.X, point.Y, dminElevation);
+                        attributesname2D.Clear();
+                        for (int ifieldindex = 0; ifieldindex < fieldInfos2D.Count; ifieldindex++) {
+                            FieldInfo fieldInfo = fieldInfos2D[ifieldindex];
+                            if (!fieldInfo.IsSystemField)
+                                attributesname2D[fieldInfo.Name] = rcdPoint2D.GetFieldValue(fieldInfo.Name);
+                        }
+                        rcdPoint3D.AddNew(point3D, attributesname2D);
+                        point3D.Dispose();
+                    }
+                    if (point != null) point.Dispose();
+                    rcdPoint2D.MoveNext();
                 }
-                rcdPoint2D.MoveNext();
             }
-            rcdPoint3D.Batch.Update();
-            rcdPoint2D.Dispose();
-            rcdPoint3D.Dispose();
+            finally {
+                rcdPoint3D.Batch.Update();
+                rcdPoint2D.Dispose();
+                rcdPoint3D.Dispose();
+            }
 
             return point3Ddataset;
         }
@@ -1801,6 +1806,7 @@ namespace AlriLio.Utils.Supermap {
                 }
                 rcdPoint2D.AddNew(point2D, attributes3D);
                 point2D.Dispose();
+                point3D.Dispose();
                 rcdPoint3DDataset.MoveNext();
             }
             rcdPoint2D.Batch.Update();
@@ -1843,38 +1849,43 @@ namespace AlriLio.Utils.Supermap {
             Recordset rcdLineNew3d = line3Ddataset.Query("", CursorType.Dynamic);
             Dictionary<string, object> attributesname2D = new Dictionary<string, object>();
             rcdLineNew3d.Batch.Begin();
-            rcdLine2D.MoveFirst();
-            while (!rcdLine2D.IsEOF) {
-                line = rcdLine2D.GetGeometry() as GeoLine;
-                if (rcdLine2D.GetFieldValue(startZFieldName) == null || rcdLine2D.GetFieldValue(endZFieldName) == null) {
-                    LoggingService.Error(string.Format("调用ConvertLineTo3D方法失败，由二维线数据转换为三维线数据时出错，获取线[{0}]起始及终止点的高程为空。", rcdLine2D.GetID()));
-                }
-                else if (line.PartCount > 1 || line[0].Count > 2) {
-                    LoggingService.Error(string.Format("调用ConvertLineTo3D方法失败，由二维线数据转换为三维线数据时出错，获取线[{0}]的节点超过两个或线对象有子对象。", rcdLine2D.GetID()));
-                }
-                else {
-                    double dstartElevation = double.Parse((rcdLine2D.GetFieldValue(startZFieldName)).ToString());
-                    double dendElevation = double.Parse((rcdLine2D.GetFieldValue(endZFieldName)).ToString());
-                    //生成线对象的起始点坐标串
-                    Point3D startPoint = new Point3D(line[0][0].X, line[0][0].Y, dstartElevation);
-                    Point3D endPoint = new Point3D(line[0][1].X, line[0][1].Y, dendElevation);
-                    Point3Ds point3Ds = new Point3Ds(new Point3D[] { startPoint, endPoint });
-                    line3D = new GeoLine3D(point3Ds);
-                    //拷贝源数据集的属性值到新的数据集
-                    attributesname2D.Clear();
-                    for (int ifieldindex = 0; ifieldindex < lineFieldInfos2D.Count; ifieldindex++) {
-                        FieldInfo lineFieldInfo = lineFieldInfos2D[ifieldindex];
-                        if (!lineFieldInfo.IsSystemField)
-                            attributesname2D[lineFieldInfo.Name] = rcdLine2D.GetFieldValue(lineFieldInfo.Name);
+            try {
+                rcdLine2D.MoveFirst();
+                while (!rcdLine2D.IsEOF) {
+                    line = rcdLine2D.GetGeometry() as GeoLine;
+                    if (rcdLine2D.GetFieldValue(startZFieldName) == null || rcdLine2D.GetFieldValue(endZFieldName) == null) {
+                        LoggingService.Error(string.Format("调用ConvertLineTo3D方法失败，由二维线数据转换为三维线数据时出错，获取线[{0}]起始及终止点的高程为空。", rcdLine2D.GetID()));
                     }
-                    rcdLineNew3d.AddNew(line3D, attributesname2D);
-                    line3D.Dispose();
+                    else if (line.PartCount > 1 || line[0].Count > 2) {
+                        LoggingService.Error(string.Format("调用ConvertLineTo3D方法失败，由二维线数据转换为三维线数据时出错，获取线[{0}]的节点超过两个或线对象有子对象。", rcdLine2D.GetID()));
+                    }
+                    else {
+                        double dstartElevation = double.Parse((rcdLine2D.GetFieldValue(startZFieldName)).ToString());
+                        double dendElevation = double.Parse((rcdLine2D.GetFieldValue(endZFieldName)).ToString());
+                        //生成线对象的起始点坐标串
+                        Point3D startPoint = new Point3D(line[0][0].X, line[0][0].Y, dstartElevation);
+                        Point3D endPoint = new Point3D(line[0][1].X, line[0][1].Y, dendElevation);
+                        Point3Ds point3Ds = new Point3Ds(new Point3D[] { startPoint, endPoint });
+                        line3D = new GeoLine3D(point3Ds);
+                        //拷贝源数据集的属性值到新的数据集
+                        attributesname2D.Clear();
+                        for (int ifieldindex = 0; ifieldindex < lineFieldInfos2D.Count; ifieldindex++) {
+                            FieldInfo lineFieldInfo = lineFieldInfos2D[ifieldindex];
+                            if (!lineFieldInfo.IsSystemField)
+                                attributesname2D[lineFieldInfo.Name] = rcdLine2D.GetFieldValue(lineFieldInfo.Name);
+                        }
+                        rcdLineNew3d.AddNew(line3D, attributesname2D);
+                        line3D.Dispose();
+                    }
+                    if (line != null) line.Dispose();
+                    rcdLine2D.MoveNext();
                 }
-                rcdLine2D.MoveNext();
             }
-            rcdLineNew3d.Batch.Update();
-            rcdLine2D.Dispose();
-            rcdLineNew3d.Dispose();
+            finally {
+                rcdLineNew3d.Batch.Update();
+                rcdLine2D.Dispose();
+                rcdLineNew3d.Dispose();
+            }
 
             return line3Ddataset;
         }
@@ -1926,6 +1937,7 @@ namespace AlriLio.Utils.Supermap {
                 }
                 rcdLine2D.AddNew(line2D, attributesname2D);
                 line2D.Dispose();
+                line3D.Dispose();
                 rcdLine3D.MoveNext();
             }
             rcdLine2D.Batch.Update();
@@ -2018,7 +2030,11 @@ namespace AlriLio.Utils.Supermap {
                         + (pointcircleCenter[0].Y - pointcircleCenter[1].Y) * (pointcircleCenter[0].Y - pointcircleCenter[1].Y));
                     GeoCircle geo = new GeoCircle(pointcircleCenter[0], dRadius);
                     geoRegion = geo.ConvertToRegion(100);
-                    CoordSysTranslator.Inverse(geoRegion[0], geoCirclePrj);
+                    // The part is a copy of the region's points, so it is written back once
+                    // unprojected.
+                    Point2Ds regionPoints = geoRegion[0];
+                    CoordSysTranslator.Inverse(regionPoints, geoCirclePrj);
+                    geoRegion[0] = regionPoints;
                 }
                 else {
                     geoRegion = geoCircle.ConvertToRegion(100);

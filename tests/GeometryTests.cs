@@ -184,7 +184,7 @@ namespace AlriLio.Utils.Supermap.Tests
                 scene.Type = SceneType.Flat;
                 scene.CameraFOV = 90;
                 Assert.Equal(50, suSuperMap.CalculateAltitudeFromBounds(new Rectangle2D(new Point2D(0, 0), new Size2D(100, 10)), scene), 9);
-                Assert.Equal(50 * Math.Sqrt(2), suSuperMap.CalculateAltitudeFromBounds(new Rectangle2D(new Point2D(0, 0), new Size2D(10, 100)), scene), 9);
+                Assert.Equal(50, suSuperMap.CalculateAltitudeFromBounds(new Rectangle2D(new Point2D(0, 0), new Size2D(10, 100)), scene), 9);
                 Assert.Equal(100, suSuperMap.CalculateBoundsFromScene(new Camera { Altitude = 50 }, scene).Height, 9);
             }
         }

@@ -46,6 +46,7 @@ namespace SuperMap.Data
 
     public class GeoCoordSys
     {
+        public string Name { get; internal set; }
         public GeoDatum GeoDatum { get; internal set; }
         public GeoPrimeMeridian GeoPrimeMeridian { get; internal set; }
     }
@@ -109,6 +110,7 @@ namespace SuperMap.Data
         {
             return new GeoCoordSys
             {
+                Name = datum,
                 GeoDatum = new GeoDatum
                 {
                     Name = datum,
