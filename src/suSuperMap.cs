@@ -46,7 +46,7 @@ namespace AlriLio.Utils.Supermap {
             // Separators are replaced only when IsSymbol reports false. The datasource then
             // supplies a unique variant if the name is still taken or invalid.
             if (!suVerifyData.IsSymbol(strDtName)) {
-                strDtName = strDtName.Replace("、","_"); ;
+                strDtName = strDtName.Replace("、","_");
                 strDtName = strDtName.Replace("（", "_");
                 strDtName = strDtName.Replace("）", "_");
                 strDtName = strDtName.Replace(" ", "_");
@@ -263,10 +263,10 @@ namespace AlriLio.Utils.Supermap {
                 geometry = osmPoint;
             }
             else if (osm3DMetry is GeoLine3D) {
-                GeoLine3D limeMetry = osm3DMetry as GeoLine3D;
+                GeoLine3D line3D = osm3DMetry as GeoLine3D;
                 GeoLine geoLine = new GeoLine();
-                for (int i = 0; i < limeMetry.PartCount; i++) {
-                    Point3Ds osm3DPoints = limeMetry[i];
+                for (int i = 0; i < line3D.PartCount; i++) {
+                    Point3Ds osm3DPoints = line3D[i];
                     Point2Ds osm2DPoints = new Point2Ds();
                     for (int j = 0; j < osm3DPoints.Count; j++) {
                         Point2D osmPoint2D = new Point2D() {
@@ -277,7 +277,7 @@ namespace AlriLio.Utils.Supermap {
                     }
                     geoLine.AddPart(osm2DPoints);
                 }
-                limeMetry.Dispose();
+                line3D.Dispose();
                 geometry = geoLine;
             }
             else if (osm3DMetry is GeoRegion3D) {
@@ -370,23 +370,23 @@ namespace AlriLio.Utils.Supermap {
         ///<returns>返回高度值</returns>
         public static double GetRelativeHeight(Scene scene, GeoRegion3D georegion) {
             double dResult = 0;
-            List<double> listHeigth = new List<double>(georegion[0].Count);
+            List<double> listHeight = new List<double>(georegion[0].Count);
             // Only the outer ring (part 0) is sampled. Each value is the scene height minus the
             // terrain altitude at that vertex.
             for (int i = 0; i < georegion[0].Count; i++) {
                 Point3D point3d = georegion[0][i];
-                listHeigth.Add(scene.GetHeight(point3d.X, point3d.Y) - scene.GetAltitude(point3d.X, point3d.Y));
+                listHeight.Add(scene.GetHeight(point3d.X, point3d.Y) - scene.GetAltitude(point3d.X, point3d.Y));
             }
             // After sorting, the lowest and highest values are dropped and the rest are averaged,
             // so at least three vertices are needed. For example, with values 1, 2, 3 and 10, the
             // result is (2 + 3) / 2 = 2.5.
-            listHeigth.Sort();
+            listHeight.Sort();
 
-            for (int i = 1; i < listHeigth.Count - 1; i++) {
-                dResult += listHeigth[i];
+            for (int i = 1; i < listHeight.Count - 1; i++) {
+                dResult += listHeight[i];
             }
 
-            dResult /= (listHeigth.Count - 2);
+            dResult /= (listHeight.Count - 2);
             return dResult;
         }
 
@@ -401,21 +401,19 @@ namespace AlriLio.Utils.Supermap {
             double height = 0;
             if (null == scene) throw new ArgumentNullException("场景不能为空。");
             if (scene.Type == SceneType.Globe) {
-                double pi = 3.1415926535897932384626433832795;
                 // On a globe, widths of 120 degrees or more scale linearly. A width of 120 gives a
                 // height of one earth radius, and 180 gives 2 radii.
                 if (bounds.Width >= 120d) {
-                    double lati = bounds.Width;
-                    height = EarthRadius * lati / 60d - EarthRadius;
+                    height = EarthRadius * bounds.Width / 60d - EarthRadius;
                 }
                 else if (bounds.Width != 0) {
                     // Half the width is turned into radians. For example, a width of 60 gives 30
                     // degrees and sin·R = R/2, so both terms equal about 0.866R and the height is
                     // about 0.732R.
-                    double temp = bounds.Width / 2d / 180 * pi;
-                    double sin = Math.Sin(temp) * EarthRadius;
-                    double tan = sin / Math.Tan(temp);
-                    double tan2 = sin / Math.Tan(pi / 6);
+                    double halfAngle = bounds.Width / 2d / 180 * Math.PI;
+                    double sin = Math.Sin(halfAngle) * EarthRadius;
+                    double tan = sin / Math.Tan(halfAngle);
+                    double tan2 = sin / Math.Tan(Math.PI / 6);
                     height = tan + tan2 - EarthRadius;
                 }
             }
@@ -423,9 +421,9 @@ namespace AlriLio.Utils.Supermap {
                 // In a flat scene the height is the larger of the two values needed to fit width
                 // and height into the camera field of view. For example, with a 90 degree FOV,
                 // tan(45°) = 1, so a width of 100 gives 50.
-                var tan = bounds.Width / Math.Tan(Math.PI * scene.CameraFOV / 360.0) / 2.0;
-                var cos = bounds.Height / Math.Tan(Math.PI * scene.CameraFOV / 360.0) / 2.0;
-                height = tan > cos ? tan : cos;
+                var widthFit = bounds.Width / Math.Tan(Math.PI * scene.CameraFOV / 360.0) / 2.0;
+                var heightFit = bounds.Height / Math.Tan(Math.PI * scene.CameraFOV / 360.0) / 2.0;
+                height = widthFit > heightFit ? widthFit : heightFit;
             }
             return height;
         }
@@ -438,14 +436,14 @@ namespace AlriLio.Utils.Supermap {
         public static Rectangle2D CalculateBoundsFromScene(Camera camera, Scene scene) {
             if (null == scene) throw new ArgumentNullException("场景不能为空。");
             Size2D size2D = new Size2D();
-            var radius = camera.Altitude;
+            var altitude = camera.Altitude;
             //计算场景覆盖范围在地面上的投影（近似矩形）分为球面、平面场景
             if (scene.Type == SceneType.Globe) {
                 // At or above one earth radius of altitude, the extent grows linearly from 120
                 // degrees. An altitude of R gives 120 by 120 degrees, and 3R gives 240.
-                if (radius >= EarthRadius) {
+                if (altitude >= EarthRadius) {
                     //半径
-                    double R = (radius + EarthRadius) / 2;
+                    double R = (altitude + EarthRadius) / 2;
                     //长度
                     double width = (120 * R) / EarthRadius;
                     double length = (120 * R) / EarthRadius;
@@ -459,8 +457,8 @@ namespace AlriLio.Utils.Supermap {
                     double dTheta = Math.PI / 6;    //30度
                     double tan = Math.Tan(dTheta);
                     double A = (Math.Pow(tan, 2) + 1) * Math.Pow(EarthRadius, 2);
-                    double B = -2 * (EarthRadius + radius) * EarthRadius * Math.Pow(tan, 2);
-                    double C = Math.Pow(tan, 2) * Math.Pow(EarthRadius + radius, 2) - Math.Pow(EarthRadius, 2);
+                    double B = -2 * (EarthRadius + altitude) * EarthRadius * Math.Pow(tan, 2);
+                    double C = Math.Pow(tan, 2) * Math.Pow(EarthRadius + altitude, 2) - Math.Pow(EarthRadius, 2);
 
                     double a = (-B + Math.Sqrt((Math.Pow(B, 2)) - 4 * A * C)) / 2 / A;
                     double delta = Math.Acos(a);
@@ -545,8 +543,8 @@ namespace AlriLio.Utils.Supermap {
             System.Text.StringBuilder stringRe = new System.Text.StringBuilder();
             // Only the outer part is written, as "x,y;x,y". The part needs at least one point, or
             // the trailing-separator removal fails.
-            foreach (Point2D y in georegion[0]) {
-                stringRe.AppendFormat("{0},{1}", y.X, y.Y);
+            foreach (Point2D point in georegion[0]) {
+                stringRe.AppendFormat("{0},{1}", point.X, point.Y);
                 stringRe.Append(";");
             }
 
@@ -561,8 +559,8 @@ namespace AlriLio.Utils.Supermap {
         ///<returns>坐标串</returns>
         public static string GetCoords(GeoLine geoLine) {
             System.Text.StringBuilder stringRe = new System.Text.StringBuilder();
-            foreach (Point2D y in geoLine[0]) {
-                stringRe.AppendFormat("{0},{1}", y.X, y.Y);
+            foreach (Point2D point in geoLine[0]) {
+                stringRe.AppendFormat("{0},{1}", point.X, point.Y);
                 stringRe.Append(";");
             }
 
@@ -695,17 +693,17 @@ namespace AlriLio.Utils.Supermap {
         ///<returns>转换后的矩形</returns>
         ///<remarks>对一个Rectangle2D进行逆转换</remarks>
         public static Rectangle2D Inverse(Rectangle2D rect, PrjCoordSys prj) {
-            Rectangle2D rectom = rect;
+            Rectangle2D rect2 = rect;
             if (prj != null) {
                 // Only the bottom-left and top-right corners are converted, so the result is the
                 // box of those two points, not of the whole projected outline.
                 Point2Ds point2DS = new Point2Ds(new Point2D[] { new Point2D(rect.Left, rect.Bottom), new Point2D(rect.Right, rect.Top) });
                 // If the translator reports failure, the input rectangle is returned unchanged.
                 if (CoordSysTranslator.Inverse(point2DS, prj)) {
-                    rectom = new Rectangle2D(point2DS[0], point2DS[1]);
+                    rect2 = new Rectangle2D(point2DS[0], point2DS[1]);
                 }
             }
-            return rectom;
+            return rect2;
         }
 
         ///<summary>
@@ -1097,10 +1095,9 @@ namespace AlriLio.Utils.Supermap {
                 // The latitude difference is returned, so the result is a north-south degree span.
                 Point2D lastPoint = new Point2D(newPoint.X, newPoint.Y + length);
 
-                Point2Ds point2Ds1 = new Point2Ds();
-                point2Ds1.Add(newPoint);
-                point2Ds1.Add(lastPoint);
-                point2Ds = point2Ds1;
+                point2Ds = new Point2Ds();
+                point2Ds.Add(newPoint);
+                point2Ds.Add(lastPoint);
                 CoordSysTranslator.Inverse(point2Ds, prjCoordSys);
                 return Math.Abs(point2Ds[1].Y - point2Ds[0].Y);
             }
@@ -1260,7 +1257,7 @@ namespace AlriLio.Utils.Supermap {
             // it. Zero or a negative radius returns every record with SMID greater than 0 instead.
             if (radius > 0) {
                 //创建缓冲区对象 
-                BufferAnalystParameter ameter = new BufferAnalystParameter() {
+                BufferAnalystParameter bufferParameter = new BufferAnalystParameter() {
                     EndType = BufferEndType.Round,
                     LeftDistance = radius,
                     RightDistance = radius,
@@ -1268,7 +1265,7 @@ namespace AlriLio.Utils.Supermap {
                     SemicircleLineSegment = semicircleLineSegment
                 };
                 //查询与缓冲区相交的对象
-                region = BufferAnalystGeometry.CreateBuffer(queryPoint, ameter, roadCenterLineDataset.PrjCoordSys);
+                region = BufferAnalystGeometry.CreateBuffer(queryPoint, bufferParameter, roadCenterLineDataset.PrjCoordSys);
                 QueryParameter queryParameter = new QueryParameter() {
                     SpatialQueryMode = SpatialQueryMode.Intersect,
                     HasGeometry = true,
@@ -1303,7 +1300,6 @@ namespace AlriLio.Utils.Supermap {
         ///<param name="list">线对象</param>
         ///<returns>合并后的点串</returns>
         public static Point2Ds JointLines(List<Point2Ds> list) {
-            Point2Ds resultLine = null;
             Point2Ds baseLine = null;
             Point2Ds targetLine = null;
 
@@ -1326,8 +1322,7 @@ namespace AlriLio.Utils.Supermap {
             //在集合最前面插入新的线
             list.Insert(0, new Point2Ds(line[0]));
             line.Dispose();
-            resultLine = JointLines(list);
-            return resultLine;
+            return JointLines(list);
         }
 
         ///<summary>
@@ -1337,13 +1332,9 @@ namespace AlriLio.Utils.Supermap {
         ///<param name="targetLine">目标线</param>
         ///<returns>合并后的线</returns>
         public static GeoLine JointTwoLines(Point2Ds baseLine, Point2Ds targetLine) {
-            Point2Ds line3 = null;
             if (baseLine == null) {
-                if (targetLine != null) {
-                    line3 = targetLine;
-                }
                 // When both inputs are null, the line is built from a null point string.
-                return new GeoLine(line3);
+                return new GeoLine(targetLine);
             }
             else
                 if (targetLine == null) {
@@ -1359,8 +1350,8 @@ namespace AlriLio.Utils.Supermap {
                     // The four endpoint gaps decide the join order. For example, if base runs A→B
                     // and target runs C→D, and B is nearest to C, the result is A→B then C→D. If A
                     // is nearest to C, target is reversed and placed first, giving D→C then A→B.
-                    double max = Math.Min(Math.Min(Math.Min(firstToFirst, firstToLast), lastToFirst), lastToLast);
-                    if (max.Equals(firstToFirst)) {
+                    double minDistance = Math.Min(Math.Min(Math.Min(firstToFirst, firstToLast), lastToFirst), lastToLast);
+                    if (minDistance.Equals(firstToFirst)) {
                         GeoLine geo = new GeoLine(targetLine);
                         if (geo.Reverse()) {
                             targetLine = new Point2Ds(geo[0]);
@@ -1369,13 +1360,13 @@ namespace AlriLio.Utils.Supermap {
                         }
                         geo.Dispose();
                     }
-                    else if (max.Equals(firstToLast)) {
+                    else if (minDistance.Equals(firstToLast)) {
                         // In this branch the target's own point collection is extended in place,
                         // so the caller's targetLine instance also changes.
                         targetLine.AddRange(line1.ToArray());
                         line1 = targetLine;
                     }
-                    else if (max.Equals(lastToLast)) {
+                    else if (minDistance.Equals(lastToLast)) {
                         GeoLine geo = new GeoLine(targetLine);
                         if (geo.Reverse()) {
                             line2 = new Point2Ds(geo[0]);
@@ -1383,7 +1374,7 @@ namespace AlriLio.Utils.Supermap {
                         }
                         geo.Dispose();
                     }
-                    else if (max.Equals(lastToFirst)) {
+                    else if (minDistance.Equals(lastToFirst)) {
                         // In this branch the base collection is extended in place, so the caller's
                         // baseLine instance also changes.
                         line1.AddRange(line2.ToArray());
@@ -1736,8 +1727,8 @@ namespace AlriLio.Utils.Supermap {
                     }
                     else {
                         //生成三维点
-                        double dminElevation = double.Parse(rcdPoint2D.GetFieldValue(elevation).ToString());
-                        point3D = new GeoPoint3D(point.X, point.Y, dminElevation);
+                        double dElevation = double.Parse(rcdPoint2D.GetFieldValue(elevation).ToString());
+                        point3D = new GeoPoint3D(point.X, point.Y, dElevation);
                         attributesname2D.Clear();
                         for (int ifieldindex = 0; ifieldindex < fieldInfos2D.Count; ifieldindex++) {
                             FieldInfo fieldInfo = fieldInfos2D[ifieldindex];
@@ -2085,11 +2076,8 @@ namespace AlriLio.Utils.Supermap {
             }
             else if (geometry is GeoPoint) {
                 GeoPoint geoPoint = geometry as GeoPoint;
-                GeoPoint3D geoPoint3D = new GeoPoint3D();
-
                 dElevation = GetElevation(new Point3D(geoPoint.X, geoPoint.Y, 0), scene) + height;
-                geoPoint3D = new GeoPoint3D(geoPoint.X, geoPoint.Y, dElevation);
-                geometry3D = geoPoint3D;
+                geometry3D = new GeoPoint3D(geoPoint.X, geoPoint.Y, dElevation);
             }
             else {
                 throw new ArgumentOutOfRangeException("二维转三维只支持简单几何对象点/线/面。");
@@ -2129,7 +2117,7 @@ namespace AlriLio.Utils.Supermap {
                                 }
                             }
                         }
-                        catch (Exception ex) {
+                        catch (Exception) {
                             if (point3DS.Count > 0) dElevation = point3DS[point3DS.Count - 1].Z; else dElevation = 0;
                         }
                         point3DS.Add(new Point3D(region[i][j].X, region[i][j].Y, dElevation));
@@ -2157,7 +2145,7 @@ namespace AlriLio.Utils.Supermap {
                                 }
                             }
                         }
-                        catch (Exception ex) {
+                        catch (Exception) {
                             if (point3DS.Count > 0) dElevation = point3DS[point3DS.Count - 1].Z;
                         }
                         point3DS.Add(new Point3D(geoLine[i][j].X, geoLine[i][j].Y, dElevation));
@@ -2168,13 +2156,11 @@ namespace AlriLio.Utils.Supermap {
             }
             else if (geometry is GeoPoint) {
                 GeoPoint geoPoint = geometry as GeoPoint;
-                GeoPoint3D geoPoint3D = new GeoPoint3D();
                 // The point branch has no NoValue fallback; the raw cell value is used.
                 System.Drawing.Point gridLocation = dataGrid.XYToGrid(geoPoint.InnerPoint);
                 dElevation = dataGrid.GetValue(gridLocation.X, gridLocation.Y);
 
-                geoPoint3D = new GeoPoint3D(geoPoint.X, geoPoint.Y, dElevation);
-                geometry3D = geoPoint3D;
+                geometry3D = new GeoPoint3D(geoPoint.X, geoPoint.Y, dElevation);
             }
             return geometry3D;
         }
