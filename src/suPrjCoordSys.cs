@@ -11,14 +11,6 @@ namespace AlriLio.Utils.Supermap
     public class suPrjCoordSys
     {
         /// <summary>
-        /// 弧度常量PI
-        /// </summary>
-        private static double M_PI = 3.141592653589793;
-        /// <summary>
-        /// 弧度常量PI/180
-        /// </summary>
-        private static double M_PI_180 = 0.017453292519943295;
-        /// <summary>
         /// 弧度常量PI/360
         /// </summary>
         private static double M_PI_360 = 0.008726646259971648;
@@ -319,7 +311,6 @@ namespace AlriLio.Utils.Supermap
             var line2 = new GeoLine();
             if (line != null)
             {
-                line2 = new GeoLine();
                 for (int t = 0; t < line.PartCount; t++)
                 {
                     var point2Ds = line[t];
@@ -389,7 +380,6 @@ namespace AlriLio.Utils.Supermap
             var line2 = new GeoLine();
             if (line != null)
             {
-                line2 = new GeoLine();
                 for (int t = 0; t < line.PartCount; t++)
                 {
                     Point2Ds point2Ds = line[t];
