@@ -257,14 +257,14 @@ namespace AlriLio.Utils.Supermap
             }
             if (osmStyle == null)
             {
-                GeoStyle Style = new GeoStyle();
-                Style.LineColor = Color.Red;
-                Style.FillForeColor = Color.Gray;
-                Style.MarkerSize = new Size2D(12, 12);
-                Style.MarkerSymbolID = 1;
-                Style.FillSymbolID = 0;
-                Style.FillOpaqueRate = 70;
-                osmGeometry.Style = Style;
+                GeoStyle style = new GeoStyle();
+                style.LineColor = Color.Red;
+                style.FillForeColor = Color.Gray;
+                style.MarkerSize = new Size2D(12, 12);
+                style.MarkerSymbolID = 1;
+                style.FillSymbolID = 0;
+                style.FillOpaqueRate = 70;
+                osmGeometry.Style = style;
                 mvarTrackLayer.Add(osmGeometry, "");
             }
             else
@@ -368,20 +368,20 @@ namespace AlriLio.Utils.Supermap
             {
                 // The 3D path flies the camera over the inner point, keeping the current altitude.
                 // Models are shown at a 45° tilt and other geometry straight down.
-                Camera senceCamera = new Camera();
-                senceCamera.Altitude = _scene.Camera.Altitude; 
-                senceCamera.Latitude = _geometry.InnerPoint.Y;
-                senceCamera.Longitude = _geometry.InnerPoint.X;
+                Camera sceneCamera = new Camera();
+                sceneCamera.Altitude = _scene.Camera.Altitude; 
+                sceneCamera.Latitude = _geometry.InnerPoint.Y;
+                sceneCamera.Longitude = _geometry.InnerPoint.X;
                 if (_geometry is GeoModel)
                 {
-                    senceCamera.Tilt = 45;
+                    sceneCamera.Tilt = 45;
                 }
                 else
-                    senceCamera.Tilt = 0;
-                senceCamera.AltitudeMode = AltitudeMode.ClampToGround;
+                    sceneCamera.Tilt = 0;
+                sceneCamera.AltitudeMode = AltitudeMode.ClampToGround;
                 RemoveEvent(EFFACT_POINT);
                 _trackingLayer3DController.Show(_geometry, EFFACT_POINT);
-                _scene.Fly(senceCamera, 1000, false);
+                _scene.Fly(sceneCamera, 1000, false);
             }
         }
         public void ShowGeometryEffect(Geometry oGeometry, string strText, int nSymbolStyle, bool ensureVisible, int scale,double cameraAltitude)
@@ -430,22 +430,22 @@ namespace AlriLio.Utils.Supermap
             }
             else if (_scene != null && _trackingLayer3DController != null)
             {
-                Camera senceCamera = new Camera();
+                Camera sceneCamera = new Camera();
                 // This is the same as the five-argument overload, except that the camera flies at
                 // the given altitude rather than the current one.
-                senceCamera.Altitude = cameraAltitude;
-                senceCamera.Latitude = _geometry.InnerPoint.Y;
-                senceCamera.Longitude = _geometry.InnerPoint.X;
+                sceneCamera.Altitude = cameraAltitude;
+                sceneCamera.Latitude = _geometry.InnerPoint.Y;
+                sceneCamera.Longitude = _geometry.InnerPoint.X;
                 if (_geometry is GeoModel)
                 {
-                    senceCamera.Tilt = 45;
+                    sceneCamera.Tilt = 45;
                 }
                 else
-                    senceCamera.Tilt = 0;
-                senceCamera.AltitudeMode = AltitudeMode.ClampToGround;
+                    sceneCamera.Tilt = 0;
+                sceneCamera.AltitudeMode = AltitudeMode.ClampToGround;
                 RemoveEvent(EFFACT_POINT);
                 _trackingLayer3DController.Show(_geometry, EFFACT_POINT);
-                _scene.Fly(senceCamera, 1000, false);
+                _scene.Fly(sceneCamera, 1000, false);
             }
         }
         #endregion
@@ -500,8 +500,7 @@ namespace AlriLio.Utils.Supermap
 
                         if (_pointShowMode == SFmPointShowMode.psmCircle)
                         {
-                            GeoCircle geoCircle = null;
-                            geoCircle = new GeoCircle();
+                            GeoCircle geoCircle = new GeoCircle();
                             geoCircle.Center = _geometry.InnerPoint;
 
                             if (_currentNumber < 5)
@@ -544,13 +543,13 @@ namespace AlriLio.Utils.Supermap
                                 GeoPoint geoPoint = _geometry.Clone() as GeoPoint;
                                 Point2Ds mvarPoint2Ds = new Point2Ds();
                                 GeoLine geoLine = new GeoLine();
-                                GeoCompound pCompt = new GeoCompound();
+                                GeoCompound geoCompound = new GeoCompound();
                                 double dX = geoPoint.X;
                                 double dY = geoPoint.Y;
                                 mvarPoint2Ds.Add(new Point2D(dX + _width, dY));
                                 mvarPoint2Ds.Add(new Point2D(dX - _width, dY));
                                 geoLine.AddPart(mvarPoint2Ds);
-                                pCompt.AddPart(geoLine);
+                                geoCompound.AddPart(geoLine);
 
                                 mvarPoint2Ds.Clear();
 
@@ -561,10 +560,10 @@ namespace AlriLio.Utils.Supermap
                                 // AddPart keeping its own copy of the part.
                                 geoLine.SetEmpty();
                                 geoLine.AddPart(mvarPoint2Ds);
-                                pCompt.AddPart(geoLine);
+                                geoCompound.AddPart(geoLine);
                                 RemoveEvent(EFFACT_POINT);
-                                _trackingLayerController.Show(EFFACT_POINT, pCompt, _style, EFFACT_POINT);
-                                pCompt.Dispose();
+                                _trackingLayerController.Show(EFFACT_POINT, geoCompound, _style, EFFACT_POINT);
+                                geoCompound.Dispose();
                                 geoLine.Dispose();
                                 geoPoint.Dispose();
                             }
@@ -612,7 +611,7 @@ namespace AlriLio.Utils.Supermap
                             mvarBufferParam.SemicircleLineSegment = 20;
                             mvarBufferParam.RadiusUnit = BufferRadiusUnit.Meter;
 
-                            geoRegion = global::SuperMap.Analyst.SpatialAnalyst.BufferAnalystGeometry.CreateBuffer(geoLine, mvarBufferParam);
+                            geoRegion = BufferAnalystGeometry.CreateBuffer(geoLine, mvarBufferParam);
                             if (geoRegion != null)
                             {
                                 _style.FillBackOpaque = true;
@@ -639,15 +638,13 @@ namespace AlriLio.Utils.Supermap
                             else
                             {
                                 geoLine = (GeoLine)_geometry.Clone();
-                                double dGeometryLen = 0;
-                                dGeometryLen = geoLine.Length;
+                                double dGeometryLen = geoLine.Length;
 
 
-                                Point2D mvarPoint2D;
                                 // The line is cut at a fraction _currentNumber / 30 of its length.
                                 // On a 3000 m line at tick 3 the cut falls 300 m from the start,
                                 // and the first piece is what gets drawn.
-                                mvarPoint2D = geoLine.FindPointOnLineByDistance(dGeometryLen * _currentNumber / 30);
+                                Point2D mvarPoint2D = geoLine.FindPointOnLineByDistance(dGeometryLen * _currentNumber / 30);
 
                                 GeoLine[] geoLines = Geometrist.SplitLine(geoLine, new GeoPoint(mvarPoint2D), 0.1);
                                 if (geoLines.Length > 0)
@@ -710,7 +707,6 @@ namespace AlriLio.Utils.Supermap
                                     _trackingLayerController.Show(EFFACT_REGION, geoTempRegion, _style, EFFACT_REGION);
                                     geoTempRegion.Dispose();
                                 }
-                                geoTempRegion = null;
                             }
                         }
                         else
@@ -733,8 +729,7 @@ namespace AlriLio.Utils.Supermap
                                 geoTempLine = geoRegion.ConvertToLine();
                                 dGeometryLen = geoTempLine.Length;
 
-                                Point2D mvarPoint2D;
-                                mvarPoint2D = geoTempLine.FindPointOnLineByDistance(dGeometryLen * _currentNumber / 30);
+                                Point2D mvarPoint2D = geoTempLine.FindPointOnLineByDistance(dGeometryLen * _currentNumber / 30);
 
                                 GeoLine[] geoLines = Geometrist.SplitLine(geoTempLine, new GeoPoint(mvarPoint2D), 0.1);
 
@@ -758,10 +753,7 @@ namespace AlriLio.Utils.Supermap
                         // Compound geometry, which includes every ShowHighLight result, only
                         // blinks. It runs ticks 1 to 6 at 300 ms and has no buffer or tracing
                         // stage.
-                        if (CommonShow(_currentNumber, 1, 6, Color.FromArgb(125, Color.Red), Color.FromArgb(125, Color.Yellow), SmTextShowMode.ssmCompound))
-                        {
-                            break;
-                        }
+                        CommonShow(_currentNumber, 1, 6, Color.FromArgb(125, Color.Red), Color.FromArgb(125, Color.Yellow), SmTextShowMode.ssmCompound);
                         break;
                     }
                 #endregion
@@ -796,16 +788,16 @@ namespace AlriLio.Utils.Supermap
             {
                 return;
             }
-            GeoText _geoText = new GeoText();
+            GeoText geoText = new GeoText();
 
             TextPart part = new TextPart();
-            TextStyle _textStyle = new TextStyle();
-            _textStyle.ForeColor = Color.Blue;
-            _textStyle.BackOpaque = true;
-            _textStyle.IsSizeFixed = true;
-            _textStyle.FontWidth = 40;
-            _textStyle.FontHeight = 40;
-            _textStyle.Alignment = TextAlignment.TopCenter;
+            TextStyle textStyle = new TextStyle();
+            textStyle.ForeColor = Color.Blue;
+            textStyle.BackOpaque = true;
+            textStyle.IsSizeFixed = true;
+            textStyle.FontWidth = 40;
+            textStyle.FontHeight = 40;
+            textStyle.Alignment = TextAlignment.TopCenter;
             switch (ssm)
             {
                 #region 点图元
@@ -815,8 +807,8 @@ namespace AlriLio.Utils.Supermap
                     part.X = mvarGeoPoint.X;
                     part.Y = mvarGeoPoint.Y;
                     part.Text = _textShow;
-                    _geoText.AddPart(part);
-                    _geoText.TextStyle = _textStyle;
+                    geoText.AddPart(part);
+                    geoText.TextStyle = textStyle;
                     // Only the copy is disposed; _geometry stays for Dispose to release.
                     mvarGeoPoint.Dispose();
                     break;
@@ -827,37 +819,36 @@ namespace AlriLio.Utils.Supermap
                     part.Text = _textShow;
                     part.X = 0;
                     part.Y = 0;
-                    _geoText.AddPart(part);
+                    geoText.AddPart(part);
                     mvarGeoLine = (GeoLine)_geometry.Clone();
-                    // The part added above is discarded once _geoText is replaced by the
+                    // The part added above is discarded once geoText is replaced by the
                     // along-line text.
-                    _geoText = GeoText.MakeAlongLineText(_textShow, mvarGeoLine);
+                    geoText = GeoText.MakeAlongLineText(_textShow, mvarGeoLine);
 
                     // Rotation is reset so that every character stays upright.
-                    for (int i = 0; i < _geoText.PartCount; i++)
+                    for (int i = 0; i < geoText.PartCount; i++)
                     {
-                        part = _geoText[i];
+                        part = geoText[i];
                         if (part != null)
                         {
                             part.Rotation = 0;
-                            _geoText[i] = part;
+                            geoText[i] = part;
                         }
                     }
 
-                    _geoText.TextStyle = _textStyle;
+                    geoText.TextStyle = textStyle;
                     mvarGeoLine.Dispose();
                     break;
                 #endregion
                 #region 面图元
                 case SmTextShowMode.ssmRegion:
-                    GeoRegion geoRegion = null;
-                    geoRegion = (GeoRegion)_geometry.Clone();
+                    GeoRegion geoRegion = (GeoRegion)_geometry.Clone();
                     Point2D mvarPoint2D = geoRegion.InnerPoint;
                     part.X = mvarPoint2D.X;
                     part.Y = mvarPoint2D.Y;
                     part.Text = _textShow;
-                    _geoText.AddPart(part);
-                    _geoText.TextStyle = _textStyle;
+                    geoText.AddPart(part);
+                    geoText.TextStyle = textStyle;
                     geoRegion.Dispose();
                     break;
                 #endregion
@@ -868,8 +859,8 @@ namespace AlriLio.Utils.Supermap
                     part.X = mvarPoint2D1.X;
                     part.Y = mvarPoint2D1.Y;
                     part.Text = _textShow;
-                    _geoText.AddPart(part);
-                    _geoText.TextStyle = _textStyle;
+                    geoText.AddPart(part);
+                    geoText.TextStyle = textStyle;
                     break;
                 #endregion
             }
@@ -877,8 +868,8 @@ namespace AlriLio.Utils.Supermap
             // one.
             if (_clearLastTimeDraw)
                 RemoveEvent(EFFACT_TEXT);
-            _trackingLayerController.Show(EFFACT_TEXT, _geoText, "");
-            _geoText.Dispose();
+            _trackingLayerController.Show(EFFACT_TEXT, geoText, "");
+            geoText.Dispose();
         }
 
         /// <summary>
@@ -930,12 +921,11 @@ namespace AlriLio.Utils.Supermap
                 _map.RefreshTrackingLayer();
 
                 // The run ends at times2: the timer stops and the label, if any, is drawn last so
-                // that it sits above the final blink frame. The reset of nNum only touches the
-                // local copy, and _currentNumber is reset in ShowGeometryEffect instead.
+                // that it sits above the final blink frame. _currentNumber is reset in
+                // ShowGeometryEffect.
                 if (nNum >= times2)
                 {
                     _timer.Enabled = false;
-                    nNum = 0;
                     if (_textShow.Length > 0)
                     {
                         ShowText(ssm);
@@ -1097,7 +1087,7 @@ namespace AlriLio.Utils.Supermap
             GeoCompound mvarGeoCompound = new GeoCompound();
 
             Geometry mvarGE;
-            Geometry mvarGEE;
+            Geometry mvarGE2D;
 
             if (osmRecordset != null)
             {
@@ -1106,12 +1096,12 @@ namespace AlriLio.Utils.Supermap
                     do
                     {
                         mvarGE = osmRecordset.GetGeometry();
-                        mvarGEE = suSuperMap.Get2DMetry(mvarGE);
-                        if (mvarGEE != null)
+                        mvarGE2D = suSuperMap.Get2DMetry(mvarGE);
+                        if (mvarGE2D != null)
                         {
 
-                            mvarGeoCompound.AddPart(mvarGEE);
-                            mvarGEE.Dispose();
+                            mvarGeoCompound.AddPart(mvarGE2D);
+                            mvarGE2D.Dispose();
 
                         }
                         else if (mvarGE != null)
@@ -1143,7 +1133,7 @@ namespace AlriLio.Utils.Supermap
             mvarEffect.ShowGeometryInTrackingLayer(oGeometry, Supermap, true, null);
 
             mvarEffect.ClearLastTimeDraw = true;
-            mvarEffect.ShowGeometryEffect(oGeometry, "", 0); ;
+            mvarEffect.ShowGeometryEffect(oGeometry, "", 0);
         }
 
         /// <summary>
@@ -1176,17 +1166,17 @@ namespace AlriLio.Utils.Supermap
                         strSmID = strSmID + "," + smID[i];
                 }
             }
-            Recordset recorset = datasetVector.Query(strSmID, CursorType.Static);
+            Recordset recordset = datasetVector.Query(strSmID, CursorType.Static);
             GeoCompound geometry = new GeoCompound();
             Geometry mvarGE;
             Geometry mvarGE2D;
-            if (recorset != null)
+            if (recordset != null)
             {
-                if (recorset.MoveFirst())
+                if (recordset.MoveFirst())
                 {
                     do
                     {
-                        mvarGE = recorset.GetGeometry();
+                        mvarGE = recordset.GetGeometry();
                         mvarGE2D = suSuperMap.Get2DMetry(mvarGE);
                         if (mvarGE2D != null)
                         {
@@ -1197,14 +1187,14 @@ namespace AlriLio.Utils.Supermap
                             geometry.AddPart(mvarGE);
                         if (mvarGE != null)
                             mvarGE.Dispose();
-                    } while (recorset.MoveNext());
+                    } while (recordset.MoveNext());
 
                     suShowEffact effect = new suShowEffact(supermap);
                     effect.ShowGeometryInTrackingLayer(geometry, supermap, true, null);
                     effect.ClearLastTimeDraw = true;
                     effect.ShowGeometryEffect(geometry, "", 0);
                 }
-                recorset.Dispose();
+                recordset.Dispose();
             }
             geometry.Dispose();
         }
@@ -1213,7 +1203,7 @@ namespace AlriLio.Utils.Supermap
         {
             if (_map != null)
             {
-                Layer layer = _map.Layers.Add(datasetVector, true);
+                _map.Layers.Add(datasetVector, true);
             }
             if (_scene != null)
             {
@@ -1221,7 +1211,7 @@ namespace AlriLio.Utils.Supermap
                 GeoStyle3D style = new GeoStyle3D();
                 style.FillForeColor = Color.HotPink;
                 setting.Style = style;
-                Layer3DDataset layer3dDataset = _scene.Layers.Add(datasetVector, setting, true);
+                _scene.Layers.Add(datasetVector, setting, true);
             }
         }
 
@@ -1229,7 +1219,7 @@ namespace AlriLio.Utils.Supermap
         {
             if (_map != null)
             {
-                Layer layer = _map.Layers.Add(datasetVector, true);
+                _map.Layers.Add(datasetVector, true);
             }
             if (_scene != null)
             {
@@ -1258,7 +1248,7 @@ namespace AlriLio.Utils.Supermap
                     _scene.Layers.Remove(label3dname);
                 }
                 Layer3DDataset label3dDataset = _scene.Layers.Add(datasetVector, myLabel3D, true, label3dname);
-                Layer3DDataset layer3dDataset = _scene.Layers.Add(datasetVector, setting, true, point3dname);
+                _scene.Layers.Add(datasetVector, setting, true, point3dname);
                 label3dDataset.UpdateData();
                 _scene.Refresh();
             }
