@@ -25,7 +25,7 @@ namespace AlriLio.Utils.Supermap
 
         #endregion
 
-        #region PropertyById
+        #region Properties
 
         /// <summary>
         /// The setters of these properties dispose the object they replace, so the helper owns the
@@ -71,9 +71,7 @@ namespace AlriLio.Utils.Supermap
             timer = new Timer(){Interval=500,Enabled=false};
             // Each helper has its own GUID tag, so several helpers can flash on one tracking layer
             // without removing each other's shapes.
-            trackTag = System.Guid.NewGuid().ToString();
-            // Removing the handler before adding it keeps timer_Tick subscribed only once.
-            timer.Tick-=new EventHandler(timer_Tick);
+            trackTag = Guid.NewGuid().ToString();
             timer.Tick+=new EventHandler(timer_Tick);
         }
 
@@ -263,7 +261,7 @@ namespace AlriLio.Utils.Supermap
         {
             // A frame still shown is removed before the map or scene is let go.
             ClearTrackLayer();
-            if (superMapObject != null) superMapObject = null;
+            superMapObject = null;
             if (style != null) 
             {
                 style.Dispose(); style = null;
