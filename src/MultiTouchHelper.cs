@@ -29,7 +29,7 @@ namespace AlriLio.Utils.Supermap
         const double MinRotateAngle = 0.0001;    //最小旋转角
 
         private SceneControl _formScene = null;    //三维场景控件
-        private Camera _sceneCamare;            //三维场景摄像机
+        private Camera _sceneCamera;            //三维场景摄像机
         private Dictionary<int, TouchEventArgs> _fingers;    //触摸点
         private List<int> _fingerIds;    //触摸点ID
         private TouchHandler _touchHandler = null;    //触摸点句柄
@@ -120,7 +120,7 @@ namespace AlriLio.Utils.Supermap
                 // the gesture as a rotation around one pivot.
                 _processor.PivotRadius = 2f;    //触摸分散点阈值
             }
-            catch (System.Exception ex)
+            catch (Exception ex)
             {
                 PrintInfo("StackErr: " + ex.StackTrace + "\nErrMessage: " + ex.Message);
             }
@@ -131,9 +131,9 @@ namespace AlriLio.Utils.Supermap
                 _touchHandler.TouchUp += TouchUp;
                 _touchHandler.TouchMove += TouchMove;
 
-                _processor.ManipulationDelta += new System.EventHandler<ManipulationDeltaEventArgs>(ManipulationDelta);
+                _processor.ManipulationDelta += ManipulationDelta;
             }
-            catch (System.Exception ex) 
+            catch (Exception ex) 
             {
                 PrintInfo("StackErr: " + ex.StackTrace + "\nErrMessage: " + ex.Message);
             }
@@ -153,7 +153,7 @@ namespace AlriLio.Utils.Supermap
                 _touchHandler.TouchUp -= TouchUp;
                 _touchHandler.TouchMove -= TouchMove;
 
-                _processor.ManipulationDelta -= new System.EventHandler<ManipulationDeltaEventArgs>(ManipulationDelta);
+                _processor.ManipulationDelta -= ManipulationDelta;
 
                 if (_fingers.Count > 0)
                 {
@@ -161,7 +161,7 @@ namespace AlriLio.Utils.Supermap
                     _fingerIds.Clear();
                 }
             }
-            catch (System.Exception ex)
+            catch (Exception ex)
             {
                 PrintInfo("StackErr: " + ex.StackTrace + "\nErrMessage: " + ex.Message);
             }
@@ -216,7 +216,7 @@ namespace AlriLio.Utils.Supermap
                     // than one millionth counts as a pinch.
                     if (Math.Abs(1.0f - e.ScaleDelta) > MinZoomFactor)//缩放手势
                     {
-                        FingersZoom((double)e.ScaleDelta, Point.Round(e.Location));
+                        FingersZoom(e.ScaleDelta, Point.Round(e.Location));
                     }
                     if (Math.Abs(e.RotationDelta * GradPi) > MinRotateAngle)//旋转手势
                     {
@@ -287,26 +287,25 @@ namespace AlriLio.Utils.Supermap
                 {
                     _formScene.Scene.StopFly();
 
-                    _sceneCamare = new Camera();
-                    _sceneCamare = _formScene.Scene.Camera;
+                    _sceneCamera = _formScene.Scene.Camera;
 
                     // Spreading the fingers gives a factor above 1 and lowers the camera; for
                     // example an altitude of 1000 with a factor of 1.25 gives 800, limited to the
                     // range MinAltitude to MaxAltitude.
-                    double altitude = _sceneCamare.Altitude / zoomFactor;
+                    double altitude = _sceneCamera.Altitude / zoomFactor;
                     if (altitude >= maxAltitude)
                     {
-                        _sceneCamare.Altitude = maxAltitude;
+                        _sceneCamera.Altitude = maxAltitude;
                     }
                     else if (altitude <= minAltitude)
                     {
-                        _sceneCamare.Altitude = minAltitude;
+                        _sceneCamera.Altitude = minAltitude;
                     }
                     else
                     {
-                        _sceneCamare.Altitude = altitude;
+                        _sceneCamera.Altitude = altitude;
                     }
-                    _formScene.Scene.Camera = _sceneCamare;
+                    _formScene.Scene.Camera = _sceneCamera;
                 }
             }
             catch (Exception ex)
@@ -342,24 +341,24 @@ namespace AlriLio.Utils.Supermap
                         return;
                     }
 
-                    _sceneCamare = new Camera();
-                    _sceneCamare.Longitude = point3D.X;
-                    _sceneCamare.Latitude = point3D.Y;
+                    _sceneCamera = new Camera();
+                    _sceneCamera.Longitude = point3D.X;
+                    _sceneCamera.Latitude = point3D.Y;
 
-                    double altitude = _sceneCamare.Altitude * 2;
+                    double altitude = _sceneCamera.Altitude * 2;
                     if (altitude > maxAltitude)
                     {
-                        _sceneCamare.Altitude = maxAltitude;
+                        _sceneCamera.Altitude = maxAltitude;
                     }
                     else if (altitude < minAltitude)
                     {
-                        _sceneCamare.Altitude = minAltitude;
+                        _sceneCamera.Altitude = minAltitude;
                     }
                     else
                     {
-                        _sceneCamare.Altitude = altitude;
+                        _sceneCamera.Altitude = altitude;
                     }
-                    _formScene.Scene.Fly(_sceneCamare, 1500);
+                    _formScene.Scene.Fly(_sceneCamera, 1500);
 
                 }
             }
@@ -376,11 +375,9 @@ namespace AlriLio.Utils.Supermap
         {
             try
             {
-                double tiltzoomFactor =0;
-
                 // The size of the tilt step is the geometric mean of the two moves; for dx 4 and
                 // dy 9 the step is 6, and a purely sideways move with dy 0 gives 0.
-                tiltzoomFactor = Math.Sqrt(Math.Abs(dx * dy));//整体方向是上下。左右时dx，dy都小
+                double tiltzoomFactor = Math.Sqrt(Math.Abs(dx * dy));//整体方向是上下。左右时dx，dy都小
 
                 // When dx is at least dy the step becomes negative, so the pitch changes in the
                 // other direction.
@@ -388,10 +385,10 @@ namespace AlriLio.Utils.Supermap
                 {
                     tiltzoomFactor = -tiltzoomFactor;
                 }
-                double pichChange = tiltzoomFactor + _formScene.Scene.Camera.Tilt;
+                double pitchChange = tiltzoomFactor + _formScene.Scene.Camera.Tilt;
                 // The pitch is applied only if the new tilt falls strictly inside MinTilt to
                 // MaxTilt; a step that would cross a bound is dropped instead of clamped.
-                if (pichChange < maxTilt && pichChange > minTilt)
+                if (pitchChange < maxTilt && pitchChange > minTilt)
                 {
                     _formScene.Scene.Pitch(tiltzoomFactor);
                 }
