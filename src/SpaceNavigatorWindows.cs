@@ -26,7 +26,6 @@ namespace AlriLio.Utils.Supermap
         private static SpaceNavigatorWindows _Instance;
         public readonly Sensor _sensor;
         private readonly Device _device;
-        private double ConvertUnit = 96400;
         private Rectangle2D _MoveBounds;
         /// <summary>
         /// 移动范围
@@ -58,9 +57,9 @@ namespace AlriLio.Utils.Supermap
                     if (Instance._sensor != null)
                     {
                         t = Instance._sensor.Translation;
-                        t.X = t.X * 1D / 10;
-                        t.Z = t.Z * 1D / 10;
-                        t.Y = t.Y * 1D / 10;
+                        t.X = t.X / 10;
+                        t.Z = t.Z / 10;
+                        t.Y = t.Y / 10;
                     }
                     return t;
                 }
@@ -84,8 +83,7 @@ namespace AlriLio.Utils.Supermap
                     if (Instance._sensor != null)
                     {
                         t = Instance._sensor.Rotation;
-                        t.X = t.X * 1D / 2;
-                        t.Y = t.Y * 1;
+                        t.X = t.X / 2;
                     }
                     return t;
                 }
@@ -121,9 +119,9 @@ namespace AlriLio.Utils.Supermap
                     scenetimer.Enabled = true;
                 }
             }
-            catch(System.Exception ex)
+            catch(Exception ex)
             {
-                LoggingService.Error(ex.Message.ToString() + "|" + ex.StackTrace);
+                LoggingService.Error(ex.Message + "|" + ex.StackTrace);
             }
         }
 
@@ -148,9 +146,9 @@ namespace AlriLio.Utils.Supermap
                     scenetimer.Enabled = true;
                 }
             }
-            catch (System.Exception ex)
+            catch (Exception ex)
             {
-                LoggingService.Error(ex.Message.ToString() + "|" + ex.StackTrace);
+                LoggingService.Error(ex.Message + "|" + ex.StackTrace);
             }
         }
 
@@ -171,7 +169,7 @@ namespace AlriLio.Utils.Supermap
                 this._mapControl = mapControl;
                 maptimer.Enabled = true;
             }
-            catch (System.Exception ex)
+            catch (Exception ex)
             {
                 LoggingService.Error(ex.Message + "|" + ex.StackTrace);
             }
@@ -192,9 +190,9 @@ namespace AlriLio.Utils.Supermap
                 _sceneControl = null;
                 _scene = null;
             }
-            catch (System.Exception ex)
+            catch (Exception ex)
             {
-                LoggingService.Error(ex.Message.ToString() + "|" + ex.StackTrace);
+                LoggingService.Error(ex.Message + "|" + ex.StackTrace);
             }
         }
         /// <summary>
@@ -207,9 +205,9 @@ namespace AlriLio.Utils.Supermap
                 if (maptimer != null) this.maptimer.Enabled = false;
                 _mapControl = null;
             }
-            catch (System.Exception ex)
+            catch (Exception ex)
             {
-                LoggingService.Error(ex.Message.ToString() + "|" + ex.StackTrace);
+                LoggingService.Error(ex.Message + "|" + ex.StackTrace);
             }
         }
         #endregion
@@ -299,9 +297,9 @@ namespace AlriLio.Utils.Supermap
 
                 }
             }
-            catch (System.Exception ex)
+            catch (Exception ex)
             {
-                LoggingService.Error(ex.Message.ToString() + "|" + ex.StackTrace);
+                LoggingService.Error(ex.Message + "|" + ex.StackTrace);
             }
         }
 
@@ -357,7 +355,7 @@ namespace AlriLio.Utils.Supermap
                         }
                         if (sign)
                         {
-                           this._mapControl.Map .Center  = center;
+                           this._mapControl.Map.Center = center;
                         }
 
 
@@ -373,21 +371,17 @@ namespace AlriLio.Utils.Supermap
                                 // pushing down gives 1/1000.
                                 if (i == (int)scales[j - 1])
                                 {
-                                    double newscale = 0;
                                     if (translationy > 0)
                                     {
                                         this._mapControl.Map.Scale = 1 / scales[j];
-                                        newscale = scales[j];
                                     }
                                     else if (j == 1)
                                     {
                                         this._mapControl.Map.Scale = 1 / scales[0];
-                                        newscale = scales[0];
                                     }
                                     else
                                     {
                                         this._mapControl.Map.Scale = 1 / scales[j - 2];
-                                        newscale = scales[j - 2];
                                     }
                                     break;
                                 }
@@ -414,9 +408,9 @@ namespace AlriLio.Utils.Supermap
                     }
                 }
             }
-            catch (System.Exception ex)
+            catch (Exception ex)
             {
-                LoggingService.Error(ex.Message.ToString() + "|" + ex.StackTrace);
+                LoggingService.Error(ex.Message + "|" + ex.StackTrace);
             }
         }
         #endregion
@@ -446,9 +440,9 @@ namespace AlriLio.Utils.Supermap
                 }
                 if (!_device.IsConnected) _device.Connect();
             }
-            catch(System.Runtime.InteropServices.COMException ex)
+            catch(COMException ex)
             {
-                LoggingService.Error(ex.Message.ToString() + "|" + ex.StackTrace);
+                LoggingService.Error(ex.Message + "|" + ex.StackTrace);
             }
 
         }
@@ -513,8 +507,8 @@ namespace AlriLio.Utils.Supermap
                 {
                     return new Point2D();
                 }
-                double dispaceMod = GetPanAccuracy(camera, position, tolerance);
-                if (dispaceMod == 0)
+                double displacement = GetPanAccuracy(camera, position, tolerance);
+                if (displacement == 0)
                 {
                     return new Point2D();
                 }
@@ -532,26 +526,26 @@ namespace AlriLio.Utils.Supermap
                     }
                 }
                 //计算方向角，方向角方向为东南西北
-                double newDigree = 360 - CalculationDirection(new Point2D(AxisX, AxisY));
+                double newDegree = 360 - CalculationDirection(new Point2D(AxisX, AxisY));
                 // Converts degrees to radians.
-                double inAngle = 3.1415926535897931 / 180 * newDigree;
-                Point2D cameraOffset = new Point2D(dispaceMod * Math.Sin(inAngle), dispaceMod * Math.Cos(inAngle)); //获取相机偏差值
+                double inAngle = Math.PI / 180 * newDegree;
+                Point2D cameraOffset = new Point2D(displacement * Math.Sin(inAngle), displacement * Math.Cos(inAngle)); //获取相机偏差值
 
                 //计算相机方向角
-                double inHeading = 3.1415926535897931 / 180 * camera.Heading;
+                double inHeading = Math.PI / 180 * camera.Heading;
                 // Rotates the ground offset by the camera heading, so the move follows the view
                 // direction rather than true north.
                 double xValue = cameraOffset.X * Math.Cos(inHeading) + cameraOffset.Y * Math.Sin(inHeading);
                 double yValue = cameraOffset.Y * Math.Cos(inHeading) - cameraOffset.X * Math.Sin(inHeading);
                 Point2D outPt = CartesianToSphericalD(camera.Longitude, camera.Latitude, xValue, yValue);
-                double headingOffset = outPt.X - camera.Longitude;//根据相机方向角算出经纬度偏差值
+                double longitudeOffset = outPt.X - camera.Longitude;//根据相机方向角算出经纬度偏差值
                 double latitudeOffset = outPt.Y - camera.Latitude;
 
-                return new Point2D(headingOffset, latitudeOffset);
+                return new Point2D(longitudeOffset, latitudeOffset);
             }
-            catch(System.Exception ex)
+            catch(Exception ex)
             {
-                LoggingService.Error(ex.Message.ToString() + "|" + ex.StackTrace);
+                LoggingService.Error(ex.Message + "|" + ex.StackTrace);
                 return new Point2D() ;
             }
             
@@ -592,9 +586,9 @@ namespace AlriLio.Utils.Supermap
                 }
                 return new Point2D(longitude, latitude);
             }
-            catch(System.Exception ex)
+            catch(Exception ex)
             {
-                LoggingService.Error(ex.Message.ToString() + "|" + ex.StackTrace);
+                LoggingService.Error(ex.Message + "|" + ex.StackTrace);
                 return new Point2D();
             }
         }
@@ -605,19 +599,19 @@ namespace AlriLio.Utils.Supermap
         /// </summary>
         private static double CalculationDirection(Point2D point)
         {
-            Point2D POne = new Point2D(0.0, 0.0);
+            Point2D origin = new Point2D(0.0, 0.0);
             double angle;
             try
             {
-                angle = Math.Atan2(Math.Abs(point.X - POne.X), Math.Abs(point.Y - POne.Y));
-                if (POne.X >= point.X)
+                angle = Math.Atan2(Math.Abs(point.X - origin.X), Math.Abs(point.Y - origin.Y));
+                if (origin.X >= point.X)
                 {
-                    if (POne.Y < point.Y)
+                    if (origin.Y < point.Y)
                     {
                         angle = Math.PI - angle;
                     }
                 }
-                else if (POne.Y >= point.Y)
+                else if (origin.Y >= point.Y)
                 {
                     angle = 2 * Math.PI - angle;
                 }
@@ -628,9 +622,9 @@ namespace AlriLio.Utils.Supermap
                 angle = 180 * angle / (Math.PI);
                 return angle;
             }
-            catch(System.Exception ex)
+            catch(Exception ex)
             {
-                LoggingService.Error(ex.Message.ToString() + "|" + ex.StackTrace);
+                LoggingService.Error(ex.Message + "|" + ex.StackTrace);
                 return 0;
             }
         }
@@ -694,9 +688,9 @@ namespace AlriLio.Utils.Supermap
                 double resultDis = scale * camera.Altitude * dis;
                 return resultDis;
             }
-            catch(System.Exception ex)
+            catch(Exception ex)
             {
-                LoggingService.Error(ex.Message.ToString() + "|" + ex.StackTrace);
+                LoggingService.Error(ex.Message + "|" + ex.StackTrace);
                 return 0;
             }
             
