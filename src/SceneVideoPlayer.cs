@@ -56,9 +56,7 @@ namespace AlriLio.Utils.Supermap
             // source ever feeds frames.
             Stop();
             fileVideoSource = new FileVideoSource(videoFile);
-            fileVideoSource.NewFrame -= new AForge.Video.NewFrameEventHandler(fileVideoSource_NewFrame);
             fileVideoSource.NewFrame += new AForge.Video.NewFrameEventHandler(fileVideoSource_NewFrame);
-            fileVideoSource.PlayingFinished -= new AForge.Video.PlayingFinishedEventHandler(fileVideoSource_PlayingFinished);
             fileVideoSource.PlayingFinished += new AForge.Video.PlayingFinishedEventHandler(fileVideoSource_PlayingFinished);
             fileVideoSource.Start();
          }
