@@ -17,7 +17,7 @@ namespace AlriLio.Utils.Supermap
     public class suTrackingLayer3DController:IDisposable
     {
         private GeoStyle3D mvarStyle = null;
-        private ArrayList mvarHtObject = null;
+        private ArrayList mvarTags = null;
         private Scene mvarScene = null;
         private bool mvarAlreadyDisposed = false;
         private double mvarZ = 1;
@@ -33,11 +33,11 @@ namespace AlriLio.Utils.Supermap
             // Geometry heights are also set from mvarZ, so markers and flattened 2D shapes share
             // the same 1 m offset above ground.
             mvarStyle.BottomAltitude = mvarZ;//标注点在地面上方1m
-            mvarHtObject = new ArrayList();
+            mvarTags = new ArrayList();
             // CodeBase is a file URI. Stripping the scheme leaves a local path whose folder holds
             // the Resources directory with the marker image.
-            string strGvaDir = Path.GetDirectoryName(Assembly.GetExecutingAssembly().CodeBase.Replace("file:///", ""));
-            mvarStyle.MarkerFile = strGvaDir + @"\Resources\Locate3D_48.png";
+            string strAssemblyDir = Path.GetDirectoryName(Assembly.GetExecutingAssembly().CodeBase.Replace("file:///", ""));
+            mvarStyle.MarkerFile = strAssemblyDir + @"\Resources\Locate3D_48.png";
             mvarScene = scene;
         }
 
@@ -49,7 +49,7 @@ namespace AlriLio.Utils.Supermap
             mvarStyle.Dispose();
             // Only the style is disposed. Items already added to the scene tracking layer stay
             // there, because Clear is not called here.
-            mvarHtObject = null;
+            mvarTags = null;
 
             mvarAlreadyDisposed = true;
 
@@ -166,20 +166,18 @@ namespace AlriLio.Utils.Supermap
                 strGuid = strTag;
             }
             // Reusing a tag replaces the earlier item, so each tag appears at most once.
-            if (mvarHtObject.Contains(strGuid))
+            if (mvarTags.Contains(strGuid))
             {
                 Remove(strGuid);   
             }
-            mvarHtObject.Add(strGuid);
+            mvarTags.Add(strGuid);
             oGeometry3D.Style3D = oStyle;
             mvarScene.TrackingLayer.Add(oGeometry3D, strGuid);
         }
 
         public Geometry GetObjectEvent(object o, string strTag)
         {
-            Type type = null;
-            type = o.GetType();
-            return GetObjectEvent(type.Name, strTag);
+            return GetObjectEvent(o.GetType().Name, strTag);
         }
 
         /// <summary>
@@ -209,9 +207,7 @@ namespace AlriLio.Utils.Supermap
         /// </summary>
         public void Remove(object o)
         {
-            Type type = null;
-            type = o.GetType();
-            Remove(type.Name);
+            Remove(o.GetType().Name);
         }
 
         public void Remove(string objectName)
@@ -223,9 +219,9 @@ namespace AlriLio.Utils.Supermap
                 // only the local list is cleaned up.
                 nIndex = mvarScene.TrackingLayer.IndexOf(objectName);
                 if (nIndex >= 0 ) mvarScene.TrackingLayer.Remove(nIndex);
-                if (mvarHtObject.Contains(objectName))
+                if (mvarTags.Contains(objectName))
                 {
-                    mvarHtObject.Remove(objectName);
+                    mvarTags.Remove(objectName);
                 }
 
 
@@ -241,15 +237,15 @@ namespace AlriLio.Utils.Supermap
         {
             try
             {
-                if (mvarHtObject.Count > 0)
+                if (mvarTags.Count > 0)
                 {
-                    // The loop runs over a copy, because Remove changes mvarHtObject while it is
+                    // The loop runs over a copy, because Remove changes mvarTags while it is
                     // being enumerated.
-                    foreach (string strTag in mvarHtObject.ToArray())
+                    foreach (string strTag in mvarTags.ToArray())
                     {
                         Remove(strTag);
                     }
-                    mvarHtObject.Clear();
+                    mvarTags.Clear();
                 }
             }
             catch

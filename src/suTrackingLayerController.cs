@@ -13,7 +13,7 @@ namespace AlriLio.Utils.Supermap
     public class suTrackingLayerController:IDisposable
     {
         private GeoStyle mvarStyle = null;
-        private ArrayList mvarHtObject = null;
+        private ArrayList mvarTags = null;
         private Map mvarSuperMap = null;
         private bool mvarAlreadyDisposed = false;
 
@@ -33,7 +33,7 @@ namespace AlriLio.Utils.Supermap
             mvarStyle.FillSymbolID = 0;
             mvarStyle.FillBackOpaque = true;
             mvarStyle.FillOpaqueRate = 20;
-            mvarHtObject = new ArrayList();
+            mvarTags = new ArrayList();
         }
 
 
@@ -71,7 +71,7 @@ namespace AlriLio.Utils.Supermap
             if (disposing) Clear();
 
             mvarStyle = null;
-            mvarHtObject = null;
+            mvarTags = null;
             mvarSuperMap = null;
 
             mvarAlreadyDisposed = true;
@@ -108,11 +108,9 @@ namespace AlriLio.Utils.Supermap
         /// <param name="strTag">Tag标签</param>
         public void Show(object o, Geometry oGeometry, string strTag)
         {
-            Type type = null;
-            type = o.GetType();
             // The type name goes into objectName, which the overload below does not use. Only
             // strTag decides the key.
-            Show(type.Name, oGeometry, mvarStyle, strTag);
+            Show(o.GetType().Name, oGeometry, mvarStyle, strTag);
         }
 
         /// <summary>
@@ -124,9 +122,7 @@ namespace AlriLio.Utils.Supermap
         /// <param name="strTag">Tag标签</param>
         public void Show(object o, Geometry oGeometry, GeoStyle oStyle, string strTag)
         {
-            Type type = null;
-            type = o.GetType();
-            Show(type.Name, oGeometry, oStyle, strTag);
+            Show(o.GetType().Name, oGeometry, oStyle, strTag);
         }
 
 
@@ -189,7 +185,7 @@ namespace AlriLio.Utils.Supermap
                     strGuid = strTag;
                 }
                 // Removing the old item first keeps each tag unique on the layer and in the list.
-                if (mvarHtObject.Contains(strGuid))
+                if (mvarTags.Contains(strGuid))
                 {
                     Remove(strGuid);
                 }
@@ -214,7 +210,7 @@ namespace AlriLio.Utils.Supermap
                 }
                 // Any failure here is swallowed. The tag is listed only once the add has happened.
                 mvarSuperMap.TrackingLayer.Add(oGeometry, strGuid);
-                mvarHtObject.Add(strGuid);
+                mvarTags.Add(strGuid);
 
 
             }
@@ -247,11 +243,11 @@ namespace AlriLio.Utils.Supermap
                     strGuid = strGuid.Replace("-", "");
                     // New GUIDs do not collide in practice, so this replacement branch is not
                     // expected to run.
-                    if (mvarHtObject.Contains(strGuid))
+                    if (mvarTags.Contains(strGuid))
                     {
                         Remove(strGuid);
                     }
-                    mvarHtObject.Add(strGuid);
+                    mvarTags.Add(strGuid);
                     oGeometry = oRst.GetGeometry();
 
 
@@ -297,7 +293,6 @@ namespace AlriLio.Utils.Supermap
         public void ShowTextAtPosition(string objectName, Point2D oPoint, string strText, GeoStyle oStyle, string strTag)
         {
             string strGuid = "";
-            Geometry oGeometry = null;
             try
             {
                 if (null == strTag || 0 == strTag.Length)
@@ -309,7 +304,7 @@ namespace AlriLio.Utils.Supermap
                 {
                     strGuid = strTag;
                 }
-                if (mvarHtObject.Contains(strGuid))
+                if (mvarTags.Contains(strGuid))
                 {
                     Remove(strGuid);
                 }
@@ -336,18 +331,17 @@ namespace AlriLio.Utils.Supermap
                 oGeoText.SetEmpty();
                 oGeoText.AddPart(oTextPart);
                 oGeoText.TextStyle = oTextStyle;
-                oGeometry = oGeoText;
                 if (oStyle == null)
                 {
-                    oGeometry.Style = mvarStyle;
-                    mvarSuperMap.TrackingLayer.Add(oGeometry, strGuid);
+                    oGeoText.Style = mvarStyle;
+                    mvarSuperMap.TrackingLayer.Add(oGeoText, strGuid);
                 }
                 else
                 {
-                    oGeometry.Style = oStyle;
-                    mvarSuperMap.TrackingLayer.Add(oGeometry, strGuid);
+                    oGeoText.Style = oStyle;
+                    mvarSuperMap.TrackingLayer.Add(oGeoText, strGuid);
                 }
-                mvarHtObject.Add(strGuid);
+                mvarTags.Add(strGuid);
                 mvarSuperMap.Refresh();
 
 
@@ -360,9 +354,7 @@ namespace AlriLio.Utils.Supermap
 
         public Geometry GetObjectEvent(object o, string strTag)
         {
-            Type type = null;
-            type = o.GetType();
-            return GetObjectEvent(type.Name, strTag);
+            return GetObjectEvent(o.GetType().Name, strTag);
         }
 
         /// <summary>
@@ -396,9 +388,7 @@ namespace AlriLio.Utils.Supermap
 
         public void Remove(object o)
         {
-            Type type = null;
-            type = o.GetType();
-            Remove(type.Name);
+            Remove(o.GetType().Name);
         }
 
         /// <summary>
@@ -414,9 +404,9 @@ namespace AlriLio.Utils.Supermap
                 // only the local list is cleaned up.
                 nIndex = mvarSuperMap.TrackingLayer.IndexOf(objectName);
                 if (nIndex >= 0) mvarSuperMap.TrackingLayer.Remove(nIndex);
-                if (mvarHtObject.Contains(objectName))
+                if (mvarTags.Contains(objectName))
                 {
-                    mvarHtObject.Remove(objectName);
+                    mvarTags.Remove(objectName);
                 }
 
 
@@ -435,15 +425,15 @@ namespace AlriLio.Utils.Supermap
         {
             try
             {
-                if (mvarHtObject.Count > 0)
+                if (mvarTags.Count > 0)
                 {
-                    foreach (string strTag in mvarHtObject.ToArray())
+                    foreach (string strTag in mvarTags.ToArray())
                     {
                         Remove(strTag);
                     }
                     // Tags whose Remove failed are still dropped here, so the list ends up empty
                     // either way.
-                    mvarHtObject.Clear();
+                    mvarTags.Clear();
                 }
             }
             catch
