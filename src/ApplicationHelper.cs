@@ -16,7 +16,7 @@ namespace AlriLio.Utils.Supermap
     /// </summary>
     public class ApplicationHelper
     {
-        #region VaribleFields
+        #region VariableFields
 
         private static ActiveFormHandler activeformhandler = null;
         private static Workspace workspace = null;
